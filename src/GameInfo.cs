@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class GameInfo : MonoBehaviour {
+    public static int levelCount = 5;
+}
