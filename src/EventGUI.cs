@@ -79,7 +79,7 @@ public class EventGUI : MonoBehaviour
 		ShowFeedback(text, Color.black, 1f);
 	}
 	
-	public void ShowFeedback(string text, Color color, float textShowTime) {
+	public void ShowFeedback(string text, Color color, float textShowTime = 1f) {
 		
 		FeedbackText ft = new FeedbackText();
 		ft.text = text;

@@ -559,7 +559,7 @@ public class GameManager : Photon.MonoBehaviour
 	void OnPress_Shop()
 	{
 		if (OptionsGUI.SP.optionsOpen) { return; }
-		Shop.SP.OpenShop();
+		ShopGUI.SP.OpenShopWindow();
 	}
 
 	void OnPress_OpenMenu()

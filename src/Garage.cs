@@ -423,7 +423,7 @@ public class Garage : MonoBehaviour
 				
 				// A failed purchase, including one on a car that is already unlocked, plays the
 				// refusal sound and opens the shop.
-				Shop.SP.OpenShop();
+				ShopGUI.SP.OpenShopWindow();
 			}
 		}
 		else
@@ -453,7 +453,7 @@ public class Garage : MonoBehaviour
 			{
 				if (PlayerManager.SP.enableSFX)
 					audio.PlayOneShot(notEnough);
-				Shop.SP.OpenShop();
+				ShopGUI.SP.OpenShopWindow();
 			}
 		}
 	}
@@ -461,7 +461,7 @@ public class Garage : MonoBehaviour
 	void OnPress_Shop()
 	{
 		Debug.Log ( Application.levelCount );
-		Shop.SP.OpenShop();
+		ShopGUI.SP.OpenShopWindow();
 	}
 	
 	void OnPress_MaxCar()
@@ -472,7 +472,7 @@ public class Garage : MonoBehaviour
 		{
 			if (PlayerManager.SP.enableSFX)
 				audio.PlayOneShot(notEnough);
-			Shop.SP.OpenShop();
+			ShopGUI.SP.OpenShopWindow();
 		}
 		else
 		{

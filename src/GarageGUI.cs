@@ -298,7 +298,7 @@ public class GarageGUI : MonoBehaviour
 			newText.gameObject.SetActive(false);
 		}
 
-		bool isSpecialUnlock = info.specialUnlockType != CarSpecialUnlockType.none;
+		bool isSpecialUnlock = info.specialUnlockType != CarSpecialUnlockType.None;
 		bool isRestricedByPlatform = Application.isWebPlayer && info.lockedOnWeb;
 		bool carIsOldFailVersion = info.carNR == 5 && (Application.isWebPlayer && !Branding.IsA10Site());
 

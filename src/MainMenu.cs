@@ -395,7 +395,7 @@ public class MainMenu : MonoBehaviour
 	{
 		if(popUpState == PopUpState.None)
 		{
-			Shop.SP.OpenShop();
+			ShopGUI.SP.OpenShopWindow();
 		}
 	}
 	
@@ -727,14 +727,14 @@ public class MainMenu : MonoBehaviour
     {
         if( popUpState == PopUpState.None )
         {
-            FreeCreditsGUI.SP.OpenFreeCredits();
+            MainMenuGUI.SP.OpenFreeCredits();
 			popUpState = PopUpState.FreeCredits;
         }
     }
     
     void OnPress_CloseFreeCredits()
     {
-        FreeCreditsGUI.SP.CloseFreeCredits();
+        MainMenuGUI.SP.CloseFreeCredits();
 		popUpState = PopUpState.None;
     }
     

@@ -1,0 +1,91 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The build's scenes and prefabs, as the missing scene files would hold them: the game's objects with
+/// the inspector values its code reads. No art: what the code does not read is left out, and null
+/// references get blank placeholders from the engine stand-in.
+/// Scene map: 0 splash, 1 main menu, 2 garage, 3-6 levels 0-3, 7 tank garage, 8 tank level.
+/// </summary>
+public static partial class SceneTable
+{
+	public static void Register()
+	{
+		Host.Scenes.Clear();
+		Host.Scenes.Add(new Host.Scene("Preloader", Splash));
+		Host.Scenes.Add(new Host.Scene("MainMenu", MainMenu));
+		Host.Scenes.Add(new Host.Scene("Garage", Garage));
+		for (int level = 0; level < 4; level++)
+		{
+			int n = level;
+			Host.Scenes.Add(new Host.Scene("Level" + (n + 1), () => Level(n)));
+		}
+		Host.Scenes.Add(new Host.Scene("TankGarage", TankGarage));
+		Host.Scenes.Add(new Host.Scene("TankLevel", TankLevel));
+		Prefabs();
+	}
+
+	// ------------------------------------------------------------ building blocks
+
+	public static GameObject Obj(string name, GameObject parent = null)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	public static GameObject Obj(string name, GameObject parent, Vector3 localPosition)
+	{
+		GameObject go = Obj(name, parent);
+		go.transform.localPosition = localPosition;
+		return go;
+	}
+
+	public static T Add<T>(GameObject go, Action<T> set = null) where T : Component
+	{
+		T c = go.AddComponent<T>();
+		if (set != null) set(c);
+		return c;
+	}
+
+	public static UILabel Label(GameObject parent, string name, string text = "")
+	{
+		UILabel l = Obj(name, parent).AddComponent<UILabel>();
+		l.text = text;
+		return l;
+	}
+
+	public static UISprite Sprite(GameObject parent, string name, string spriteName = "")
+	{
+		UISprite s = Obj(name, parent).AddComponent<UISprite>();
+		s.spriteName = spriteName;
+		return s;
+	}
+
+	/// <summary>GUIUtils with its popup: title, text, and the OK / Yes / No buttons (each a label in a button object).</summary>
+	public static GUIUtils Popups(GameObject ui)
+	{
+		GameObject go = Obj("GUIUtils", ui);
+		GameObject root = Obj("Popup", go);
+		root.SetActive(false);
+		return Add<GUIUtils>(go, u =>
+		{
+			u.popupRoot = root;
+			u.titleLabel = Label(root, "PopupTitle");
+			u.textLabel = Label(root, "PopupText");
+			u.buttonLabel = Label(Obj("OKButton", root), "OKLabel");
+			u.okButton = u.buttonLabel.transform.parent.gameObject;
+			u.buttonLabelYes = Label(Obj("YesButton", root), "YesLabel");
+			u.buttonLabelNo = Label(Obj("NoButton", root), "NoLabel");
+			u.steamImage = Obj("SteamImage", root);
+		});
+	}
+
+	/// <summary>A plain solid box (ground, ramp, wall): a BoxCollider of that size.</summary>
+	public static GameObject Box(string name, GameObject parent, Vector3 position, Vector3 size, bool trigger = false)
+	{
+		GameObject go = Obj(name, parent, position);
+		Add<BoxCollider>(go, b => { b.size = size; b.isTrigger = trigger; });
+		return go;
+	}
+}

@@ -1,0 +1,7 @@
+public enum GameEventState
+{
+	Waiting = 0,
+	Warmup,
+	InEvent,
+	WaitingForOthers
+}

@@ -1,0 +1,5 @@
+public enum MainMenuState
+{
+	Main,
+	LevelSelect
+}

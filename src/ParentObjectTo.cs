@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ParentObjectTo : MonoBehaviour
+{
+	public Transform targetParent;
+
+	// SKELETON: nothing follows targetParent yet.
+}

@@ -1,0 +1,10 @@
+public enum PopUpState
+{
+	None = 0,
+	Options,
+	Leaderboards,
+	Achievements,
+	Credits,
+	FreeCredits,
+	FriendJoin
+}

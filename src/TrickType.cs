@@ -1,0 +1,11 @@
+public enum TrickType
+{
+	Spin,
+	Drift,
+	Airtime,
+	Frontflip,
+	Backflip,
+	Cleanlanding,
+	Reverse,
+	Gap
+}

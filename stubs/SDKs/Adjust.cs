@@ -1,0 +1,14 @@
+// Stand-in for the Adjust Unity SDK (Adjust.trackEvent): it records the events tracked.
+using System.Collections.Generic;
+using System.Linq;
+
+public static class Adjust
+{
+	/// <summary>What was tracked, one line a call: "trackEvent", the token, then its parameters as k=v,k=v.</summary>
+	public static readonly List<string> events = new List<string>();
+
+	public static void trackEvent(string eventToken, Dictionary<string, string> parameters)
+	{
+		events.Add("trackEvent " + eventToken + (parameters == null ? "" : " " + string.Join(",", parameters.Select(kv => kv.Key + "=" + kv.Value))));
+	}
+}

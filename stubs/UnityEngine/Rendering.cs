@@ -1,0 +1,199 @@
+// Stand-in for Unity 4's rendering, audio and effects types: plain data, nothing is drawn or heard.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Shader : Object
+	{
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+
+	public class Texture : Object
+	{
+		public int width = 1, height = 1;
+	}
+	public class Texture2D : Texture
+	{
+		public Texture2D() { }
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+	}
+
+	public class Material : Object
+	{
+		public Shader shader;
+		public Color color = Color.white;
+		public Texture mainTexture;
+		public Vector2 mainTextureOffset;
+		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+		public Material() { shader = Shader.Find("Diffuse"); }
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; mainTextureOffset = source.mainTextureOffset; name = source.name; }
+		public void SetColor(string propertyName, Color c) { if (propertyName == "_Color") color = c; colors[propertyName] = c; }
+		public Color GetColor(string propertyName) { Color c; return propertyName == "_Color" ? color : colors.TryGetValue(propertyName, out c) ? c : Color.black; }
+		public void SetTexture(string propertyName, Texture t) { if (propertyName == "_MainTex") mainTexture = t; textures[propertyName] = t; }
+		public Texture GetTexture(string propertyName) { Texture t; return propertyName == "_MainTex" ? mainTexture : textures.TryGetValue(propertyName, out t) ? t : null; }
+		public bool HasProperty(string propertyName) { return true; }
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public bool castShadows = true;
+		public bool receiveShadows = true;
+		// Unity hands out an instance of the shared materials the first time `material(s)` is read.
+		Material[] shared = { new Material() };
+		bool instanced;
+		public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } set { shared = new[] { value }; } }
+		public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } set { shared = (Material[])value.Clone(); } }
+		public Material material
+		{
+			get { Instance(); return shared.Length > 0 ? shared[0] : null; }
+			set { shared = new[] { value }; instanced = true; }
+		}
+		public Material[] materials
+		{
+			get { Instance(); return (Material[])shared.Clone(); }
+			set { shared = (Material[])value.Clone(); instanced = true; }
+		}
+		void Instance()
+		{
+			if (instanced) return;
+			instanced = true;
+			for (int i = 0; i < shared.Length; i++) if (shared[i] != null) shared[i] = new Material(shared[i]);
+		}
+		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+	}
+	public class MeshRenderer : Renderer { }
+	public class SkinnedMeshRenderer : Renderer { }
+	public class TrailRenderer : Renderer { public float time = 1f; }
+
+	public class Camera : Behaviour
+	{
+		public float fieldOfView = 60f;
+		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+		public int cullingMask = -1;
+		public float depth;
+		public static Camera main
+		{
+			get
+			{
+				foreach (GameObject go in GameObject.FindGameObjectsWithTag("MainCamera"))
+				{
+					Camera c = go.GetComponent<Camera>();
+					if (c != null && c.enabled) return c;
+				}
+				return null;
+			}
+		}
+		public static Camera current { get { return main; } }
+		/// <summary>A plain perspective projection onto the fixed-size screen (z = distance in front).</summary>
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 local = transform.InverseTransformPoint(position);
+			float h = Mathf.Sin(fieldOfView * 0.5f * Mathf.Deg2Rad) / Mathf.Cos(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float z = Math.Abs(local.z) < 1e-4f ? 1e-4f : local.z;
+			float sy = local.y / (z * h), sx = local.x / (z * h * Screen.width / Screen.height);
+			return new Vector3((sx + 1f) * 0.5f * Screen.width, (sy + 1f) * 0.5f * Screen.height, local.z);
+		}
+		public Vector3 WorldToViewportPoint(Vector3 position)
+		{
+			Vector3 s = WorldToScreenPoint(position);
+			return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
+		}
+	}
+
+	public enum LightType { Spot, Directional, Point }
+	public class Light : Behaviour
+	{
+		public LightType type = LightType.Point;
+		public Color color = Color.white;
+		public float intensity = 1f;
+		public float range = 10f;
+	}
+
+	public class AudioClip : Object
+	{
+		public float length = 1f;
+	}
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public bool playOnAwake = true;
+		public bool mute;
+		public float minDistance = 1f, maxDistance = 500f;
+		public bool isPlaying { get; private set; }
+		/// <summary>Every clip this source played, for the host to read.</summary>
+		public readonly List<string> played = new List<string>();
+		public void Play() { isPlaying = true; played.Add(clip == null ? "" : clip.name); }
+		public void Play(ulong delay) { Play(); }
+		public void Stop() { isPlaying = false; }
+		public void Pause() { isPlaying = false; }
+		public void PlayOneShot(AudioClip c) { played.Add(c == null ? "" : c.name); }
+		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
+		public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
+	}
+	public class AudioListener : Behaviour
+	{
+		public static float volume = 1f;
+		public static bool pause;
+	}
+
+	public class ParticleEmitter : Component
+	{
+		public bool enabled = true;
+		public bool emit = true;
+		public float minEmission = 50f, maxEmission = 50f;
+		public float minSize = 0.1f, maxSize = 0.1f;
+		public void Emit() { }
+		public void Emit(int count) { }
+		public void ClearParticles() { }
+	}
+	public class ParticleSystem : Component
+	{
+		bool playing;
+		public bool playOnAwake = true;
+		public bool loop = true;
+		public float emissionRate = 10f;
+		public bool enableEmission = true;
+		public Color startColor = Color.white;
+		public bool isPlaying { get { return playing; } }
+		public bool isStopped { get { return !playing; } }
+		public bool isPaused { get { return false; } }
+		public void Play() { playing = true; }
+		public void Play(bool withChildren) { playing = true; }
+		public void Stop() { playing = false; }
+		public void Stop(bool withChildren) { playing = false; }
+		public void Clear() { }
+		public void Emit(int count) { }
+	}
+
+	public static class Gizmos
+	{
+		public static Color color;
+		public static Matrix4x4 matrix = Matrix4x4.identity;
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static void DrawRay(Vector3 from, Vector3 direction) { }
+		public static void DrawRay(Ray r) { }
+		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawWireSphere(Vector3 center, float radius) { }
+		public static void DrawCube(Vector3 center, Vector3 size) { }
+		public static void DrawWireCube(Vector3 center, Vector3 size) { }
+	}
+
+	public class Font : Object { }
+	public class Mesh : Object { }
+	public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
+	public class Animation : Behaviour
+	{
+		public bool isPlaying { get; private set; }
+		public bool Play() { isPlaying = true; return true; }
+		public bool Play(string name) { isPlaying = true; return true; }
+		public void Stop() { isPlaying = false; }
+	}
+}
