@@ -13,13 +13,18 @@ public static class Flavour
 	{
 		Application.platform = RuntimePlatform.LinuxPlayer;
 		Application.isWebPlayer = false;
+		BuildSettings b = GameUtils.buildSettings = new BuildSettings();
 		foreach (string f in flavour.Split('+'))
 		{
 			switch (f)
 			{
+				case "steam": b.store = BuildSettings.Store.Steam; break;
 				case "web": Application.platform = RuntimePlatform.WindowsWebPlayer; Application.isWebPlayer = true; break;
-				case "android": case "amazon": Application.platform = RuntimePlatform.Android; break;
+				case "android": Application.platform = RuntimePlatform.Android; b.store = BuildSettings.Store.GooglePlay; break;
+				case "amazon": Application.platform = RuntimePlatform.Android; b.store = BuildSettings.Store.Amazon; break;
 				case "iphone": Application.platform = RuntimePlatform.IPhonePlayer; break;
+				case "tank": b.tankBattle = true; break;
+				case "winter": b.winterEdition = true; break;
 			}
 		}
 	}

@@ -12,17 +12,23 @@ public static partial class SceneTable
 	public static void Register()
 	{
 		Host.Scenes.Clear();
-		Host.Scenes.Add(new Host.Scene("Preloader", Splash));
-		Host.Scenes.Add(new Host.Scene("MainMenu", MainMenu));
-		Host.Scenes.Add(new Host.Scene("Garage", Garage));
+		Scene("Preloader", Splash);
+		Scene("MainMenu", MainMenu);
+		Scene("Garage", Garage);
 		for (int level = 0; level < 4; level++)
 		{
 			int n = level;
-			Host.Scenes.Add(new Host.Scene("Level" + (n + 1), () => Level(n)));
+			Scene("Level" + (n + 1), () => Level(n));
 		}
-		Host.Scenes.Add(new Host.Scene("TankGarage", TankGarage));
-		Host.Scenes.Add(new Host.Scene("TankLevel", TankLevel));
+		Scene("TankGarage", TankGarage);
+		Scene("TankLevel", TankLevel);
 		Prefabs();
+	}
+
+	static void Scene(string name, System.Action build)
+	{
+		int index = Host.Scenes.Count;
+		Host.Scenes.Add(new Host.Scene(name, () => { build(); PlatformObjects(index); }));
 	}
 
 	// ------------------------------------------------------------ building blocks
@@ -60,6 +66,35 @@ public static partial class SceneTable
 		UISprite s = Obj(name, parent).AddComponent<UISprite>();
 		s.spriteName = spriteName;
 		return s;
+	}
+
+	/// <summary>The 30 car prefabs: 25-28 are the shady dealer's (levels 0-3), 29 the news van; the others have plain names.</summary>
+	public static readonly string[] CarNames = MakeCarNames();
+	public static readonly string[] TankNames = { "tank_00", "tank_01", "tank_02", "tank_03", "tank_04" };
+
+	static string[] MakeCarNames()
+	{
+		string[] names = new string[30];
+		for (int i = 0; i < 25; i++) names[i] = "vehicle_" + i.ToString("00");
+		names[25] = "vehicle_snow_plow";
+		names[26] = "vehicle_muscle_pimp";
+		names[27] = "vehicle_jeep";
+		names[28] = "vehicle_tank";
+		names[29] = "vehicle_news_van";
+		return names;
+	}
+
+	/// <summary>The player profile object every scene holds, with the inspector's car, tank, colour and camo lists.</summary>
+	public static PlayerManager Profile()
+	{
+		return Add<PlayerManager>(Obj("PlayerManager"), p =>
+		{
+			p.carPrefabNames = (string[])CarNames.Clone();
+			p.tankPrefabNames = (string[])TankNames.Clone();
+			p.allColors = new[] { Color.red, Color.blue, Color.green, Color.yellow, Color.white, Color.black, Color.gray, Color.magenta };
+			p.allCamo = new Texture[4];
+			for (int i = 0; i < p.allCamo.Length; i++) p.allCamo[i] = new Texture2D { name = "camo_" + i };
+		});
 	}
 
 	/// <summary>GUIUtils with its popup: title, text, and the OK / Yes / No buttons (each a label in a button object).</summary>

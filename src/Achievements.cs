@@ -1,5 +1,9 @@
 using UnityEngine;
 
+/// <summary>
+/// Unlocked achievements are kept in PlayerPrefs ("achievement" + name) and, on Steam, sent to
+/// Steam's achievements (MINEVELSteamworks.UnlockAchievement, id = the name).
+/// </summary>
 public class Achievements : MonoBehaviour
 {
 	public static Achievements SP;
@@ -14,43 +18,91 @@ public class Achievements : MonoBehaviour
 	/// </summary>
 	public void CheckAchievement(Achievement achievement, bool condition)
 	{
-		throw new System.NotImplementedException(); // SKELETON
-	}
-
-	public void CheckCombo(Combo combo, int multiplier)
-	{
-		throw new System.NotImplementedException(); // SKELETON
-	}
-
-	public void CheckEventsWon(int lifetimeWins)
-	{
-		throw new System.NotImplementedException(); // SKELETON
+		if (!condition || GotAchievement(achievement))
+		{
+			return;
+		}
+		PlayerPrefs.SetInt("achievement" + achievement, 1);
+		PlayerPrefs.Save();
+		Debug.Log("Achievement unlocked: " + achievement);
+		if (GameUtils.IsSteam())
+		{
+			MINEVELSteamworks.UnlockAchievement(achievement.ToString());
+		}
 	}
 
 	/// <summary>
-	/// level may be -1 (no level).
+	/// The achievement list names no combo achievement, so a combo unlocks nothing.
+	/// </summary>
+	public void CheckCombo(Combo combo, int multiplier)
+	{
+	}
+
+	/// <summary>
+	/// The list names no achievement for lifetime wins (WIN_RACE_AGAINST_3 is checked by
+	/// EventManager itself), so this unlocks nothing.
+	/// </summary>
+	public void CheckEventsWon(int lifetimeWins)
+	{
+	}
+
+	/// <summary>
+	/// level may be -1 (no level). The names count levels from 1: level 2 completes
+	/// COMPLETED_LEVEL_3 (the web build, which locks levels 2 and 3, hides both). The
+	/// "CompletedLevel" pref is not written here: LevelManager reads it after this call to send
+	/// its analytics event once.
 	/// </summary>
 	public void CheckLevelComplete(int level, float progress)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		if (level == 2)
+		{
+			CheckAchievement(Achievement.COMPLETED_LEVEL_3, progress >= 1f);
+		}
+		else if (level == 3)
+		{
+			CheckAchievement(Achievement.COMPLETED_LEVEL_4, progress >= 1f);
+		}
 	}
 
 	public void CheckMaxedOutCars()
 	{
-		throw new System.NotImplementedException(); // SKELETON
-	}
-
-	public void CheckUnlockedCars()
-	{
-		throw new System.NotImplementedException(); // SKELETON
+		int maxed = PlayerManager.SP.GetNumMaxedCars();
+		CheckAchievement(Achievement.FULLY_LEVEL_20_CARS, maxed >= 20);
+		CheckAchievement(Achievement.FULLY_LEVEL_30_CARS, maxed >= 30);
 	}
 
 	/// <summary>
-	/// Localized text of the achievement; suffix is "_TITLE", "_EARNED" or "".
+	/// GET_SPECIAL_CARS: every car with a special unlock (news van, shady dealer cars) is bought.
+	/// </summary>
+	public void CheckUnlockedCars()
+	{
+		int unlocked = PlayerManager.SP.GetNumUnlockedCars();
+		CheckAchievement(Achievement.COLLECT_20_CARS, unlocked >= 20);
+		CheckAchievement(Achievement.COLLECT_30_CARS, unlocked >= 30);
+
+		int specialCars = 0;
+		int specialUnlocked = 0;
+		foreach (CarInfo car in PlayerManager.SP.cars)
+		{
+			if (car.specialUnlockType != CarSpecialUnlockType.None)
+			{
+				specialCars++;
+				if (car.unlocked)
+				{
+					specialUnlocked++;
+				}
+			}
+		}
+		CheckAchievement(Achievement.GET_SPECIAL_CARS, specialCars > 0 && specialUnlocked == specialCars);
+	}
+
+	/// <summary>
+	/// Localized text of the achievement; suffix is "_TITLE" (its name), "_EARNED" (text once
+	/// earned) or "" (what to do).
 	/// </summary>
 	public string GetAchievTitle(Achievement achievement, string suffix)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return Language.Get(achievement + suffix, "Achievements");
 	}
 
 	/// <summary>
@@ -58,21 +110,48 @@ public class Achievements : MonoBehaviour
 	/// </summary>
 	public int GetTotalAchievements()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return System.Enum.GetValues(typeof(Achievement)).Length;
 	}
 
+	/// <summary>
+	/// The achievements this build offers: the web build hides eight (MainMenu.SetAchievements).
+	/// </summary>
 	public int GetTotalAvailableAchievements()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		int total = 0;
+		for (int i = 0; i < GetTotalAchievements(); i++)
+		{
+			if (IsAvailable((Achievement)i))
+			{
+				total++;
+			}
+		}
+		return total;
 	}
 
+	/// <summary>
+	/// Unlocked achievements among those this build offers.
+	/// </summary>
 	public int GetUnlockedAchievments()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		int unlocked = 0;
+		for (int i = 0; i < GetTotalAchievements(); i++)
+		{
+			if (IsAvailable((Achievement)i) && GotAchievement((Achievement)i))
+			{
+				unlocked++;
+			}
+		}
+		return unlocked;
 	}
 
 	public static bool GotAchievement(Achievement achievement)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return PlayerPrefs.GetInt("achievement" + achievement, 0) == 1;
+	}
+
+	static bool IsAvailable(Achievement a)
+	{
+		return !GameUtils.IsWeb() || !(a == Achievement.COMPLETED_LEVEL_3 || a == Achievement.COMPLETED_LEVEL_4 || a == Achievement.COLLECT_30_CARS || a == Achievement.FULLY_LEVEL_30_CARS || a == Achievement.FULLY_LEVEL_20_CARS || a == Achievement.COLLECT_20_CARS || a == Achievement.GET_SPECIAL_CARS || a == Achievement.SHOT_PLAYER);
 	}
 }

@@ -10,66 +10,109 @@ public static class GameUtils
 	public static int isLowEnd = -1;
 
 	/// <summary>
-	/// The scene the garage returns to.
+	/// The scene the garage returns to: the last scene loaded other than the splash and the garages
+	/// (2, 7). AudioManager.OnLevelWasLoaded keeps it; the menu until then.
 	/// </summary>
-	public static int lastLevelLoaded;
+	public static int lastLevelLoaded = 1;
+
+	/// <summary>
+	/// Stat levels run 1..10 (Garage, GarageGUI.SetCarStats).
+	/// </summary>
+	const int MaxStatLevel = 10;
 
 	public static bool IsWeb()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return Application.isWebPlayer;
 	}
 
 	public static bool IsMobile()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android;
 	}
 
 	public static bool IsSteam()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return buildSettings.store == BuildSettings.Store.Steam;
 	}
 
 	public static bool IsStandalone()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return !Application.isWebPlayer && (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.LinuxPlayer);
 	}
 
 	public static bool IsLowEndDevice()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		// The FPS probe of an earlier run is kept in the pref; this run's probe sets isLowEnd.
+		if (isLowEnd == -1)
+		{
+			isLowEnd = PlayerPrefs.GetInt("IsLowEnd", -1);
+		}
+		return isLowEnd == 1;
 	}
 
 	public static bool HasJoystick()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		// Unity lists an unplugged pad as an empty name.
+		foreach (string joystick in Input.GetJoystickNames())
+		{
+			if (!string.IsNullOrEmpty(joystick))
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	public static bool HasKeyboard()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return IsStandalone() || IsWeb();
 	}
 
+	/// <summary>
+	/// The in-app purchase shop exists: not on Steam or the web (MainMenuGUI destroys their shop
+	/// buttons).
+	/// </summary>
 	public static bool HasShop()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return !IsSteam() && !IsWeb();
 	}
 
+	/// <summary>
+	/// The tank-battle edition, or a tank scene: 7 is the tank garage (the menu's tank level,
+	/// selectedLevel 4, loads it) and 8 the tank level.
+	/// </summary>
 	public static bool IsInTankMode()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return buildSettings.tankBattle || Application.loadedLevel == 7 || Application.loadedLevel == 8;
 	}
 
+	/// <summary>
+	/// A level is being played: scenes 3..6 and the tank level 8 (not the splash, menu or
+	/// garages).
+	/// </summary>
 	public static bool AreWeInGame()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return Application.loadedLevel >= 3 && Application.loadedLevel != 7;
 	}
 
 	/// <summary>
 	/// True for the local human vehicle; with includeLocalAI also for AI vehicles this client owns.
+	/// Only in a level: the cars shown in the menu and garages are no one's. Outside a room (before
+	/// joining one) every view is this client's; offline every view is.
 	/// </summary>
 	public static bool IsLocalPlayer(PhotonView pv, bool includeLocalAI = false)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		if (pv == null || !AreWeInGame())
+		{
+			return false;
+		}
+		if (!(PhotonNetwork.room == null || PhotonNetwork.offlineMode || pv.isMine))
+		{
+			return false;
+		}
+		// An AI tank is being instantiated before its AIPlayer is added; the shady dealer is tagged AI.
+		bool isAI = pv.GetComponent<AIPlayer>() != null || pv.gameObject.tag == "AI" || (GameManager.SP != null && GameManager.SP.isSpawningAI);
+		return !isAI || includeLocalAI;
 	}
 
 	/// <summary>
@@ -77,12 +120,42 @@ public static class GameUtils
 	/// </summary>
 	public static float GetCarLevel()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return GetCarLevel(PlayerManager.SP.GetCarInfo());
 	}
 
+	/// <summary>
+	/// The mean of the four stat levels (with the fraction towards the next) over 10: 0.1 with no
+	/// XP, exactly 1 with every counter at GetXPForMaxLevel.
+	/// </summary>
 	public static float GetCarLevel(CarInfo car)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		float levels = GetStatLevel(car.topSpeedCounter) + GetStatLevel(car.accelCounter) + GetStatLevel(car.handlingCounter) + GetStatLevel(car.boostCounter);
+		return levels / (4f * MaxStatLevel);
+	}
+
+	static float GetStatLevel(float xpCounter)
+	{
+		return GetStatLevel(xpCounter, PlayerManager.XPPerLevel, PlayerManager.XPMultiplyPerLevel);
+	}
+
+	/// <summary>
+	/// Stat level 1..10 and the fraction towards the next: level 2 takes xpPerLevel XP, each level
+	/// after it xpMultiplyPerLevel times the one before (500, 570, 650...).
+	/// </summary>
+	static float GetStatLevel(float xpCounter, float xpPerLevel, float xpMultiplyPerLevel)
+	{
+		float reached = 0;
+		float needed = xpPerLevel;
+		for (int level = 1; level < MaxStatLevel; level++)
+		{
+			if (xpCounter < reached + needed)
+			{
+				return level + (xpCounter - reached) / needed;
+			}
+			reached += needed;
+			needed *= xpMultiplyPerLevel;
+		}
+		return MaxStatLevel;
 	}
 
 	/// <summary>
@@ -90,7 +163,7 @@ public static class GameUtils
 	/// </summary>
 	public static int GetLevelFromCounter(float xpCounter, float xpPerLevel, float xpMultiplyPerLevel)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return (int)GetStatLevel(xpCounter, xpPerLevel, xpMultiplyPerLevel);
 	}
 
 	/// <summary>
@@ -98,33 +171,66 @@ public static class GameUtils
 	/// </summary>
 	public static float GetXPForMaxLevel()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		float reached = 0;
+		float needed = PlayerManager.XPPerLevel;
+		for (int level = 1; level < MaxStatLevel; level++)
+		{
+			reached += needed;
+			needed *= PlayerManager.XPMultiplyPerLevel;
+		}
+		return reached;
 	}
 
 	/// <summary>
 	/// Instantiates car or tank index (PlayerManager.GetCarOrTankResource) at the transform.
+	/// Outside a level the vehicle is only shown: its PlayerController is switched off, as no one
+	/// drives it and its Start would label it as another player's car.
 	/// </summary>
 	public static GameObject SpawnVehicle(int vehicle, Transform at)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		GameObject prefab = (GameObject)Resources.Load(PlayerManager.SP.GetCarOrTankResource(vehicle), typeof(GameObject));
+		GameObject spawned = (GameObject)Object.Instantiate(prefab, at.position, at.rotation);
+		if (!AreWeInGame() && spawned.GetComponent<PlayerController>() != null)
+		{
+			spawned.GetComponent<PlayerController>().enabled = false;
+		}
+		return spawned;
 	}
 
 	public static string GetVehicleName(int car)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return NameFromPrefab(PlayerManager.SP.carPrefabNames[car]);
 	}
 
 	public static string GetTankName(int tank)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return NameFromPrefab(PlayerManager.SP.tankPrefabNames[tank]);
 	}
 
 	/// <summary>
-	/// NGUI-coloured money text.
+	/// "vehicle_news_van" reads "News Van": the prefab name without its kind, in capitals.
+	/// </summary>
+	static string NameFromPrefab(string prefabName)
+	{
+		string[] words = prefabName.Split('_');
+		string name = string.Empty;
+		for (int i = 0; i < words.Length; i++)
+		{
+			if (words[i].Length == 0 || (i == 0 && words.Length > 1 && (words[i] == "vehicle" || words[i] == "tank")))
+			{
+				continue;
+			}
+			name += (name.Length > 0 ? " " : string.Empty) + char.ToUpper(words[i][0]) + words[i].Substring(1);
+		}
+		return name;
+	}
+
+	/// <summary>
+	/// NGUI-coloured money text: red when the player can't pay it, as GarageGUI's max-car price.
 	/// </summary>
 	public static string GetColoredMoneyString(int amount)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		return (amount > PlayerManager.SP.GetCash() ? "[FF0000]" : "[FFFFFF]") + "$" + amount.ToString("N0");
 	}
 
 	/// <summary>
@@ -132,26 +238,102 @@ public static class GameUtils
 	/// </summary>
 	public static string MinSecFormat(int seconds)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		seconds = Mathf.Max(0, seconds);
+		return (seconds / 60) + ":" + (seconds % 60).ToString("00");
 	}
 
+	/// <summary>
+	/// The vehicle of a player: the local one's, a tank bot's (its stand-in player) or another
+	/// player's (GameManager.GetCarFromPlayer).
+	/// </summary>
 	public static GameObject GetPlayerFromPhotonPlayer(PhotonPlayer player)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		if (player == null || GameManager.SP == null)
+		{
+			return null;
+		}
+		foreach (AIPlayer ai in Object.FindObjectsOfType(typeof(AIPlayer)))
+		{
+			if (ai.player == player)
+			{
+				return ai.gameObject;
+			}
+		}
+		if (player == PhotonNetwork.player)
+		{
+			return GameManager.SP.GetPlayer();
+		}
+		return GameManager.SP.GetCarFromPlayer(player);
 	}
 
+	/// <summary>
+	/// In the web player a link opens in a new browser tab, so the game's page stays open.
+	/// </summary>
 	public static void OpenURL(string url)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		if (IsWeb())
+		{
+			Application.ExternalEval("window.open('" + url + "','_blank')");
+		}
+		else
+		{
+			Application.OpenURL(url);
+		}
 	}
 
+	/// <summary>
+	/// Connects to Photon in the saved region (OptionsGUI). While the server's block lasts it does
+	/// not: in a level the game goes offline (GameManager.OnConnectCustomBlock).
+	/// </summary>
 	public static void PUNConnect()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		if (PlatformQualitySettings.connectBlocked)
+		{
+			Debug.Log("PUNConnect: connecting is blocked for now");
+			if (GameManager.SP != null)
+			{
+				GameManager.SP.OnConnectCustomBlock();
+			}
+			return;
+		}
+		if (!PlatformQualitySettings.mayConnect)
+		{
+			return;
+		}
+		PingCloudRegions.ConnectToBestRegion(buildSettings.gameVersion);
 	}
 
+	/// <summary>
+	/// The mobile stores' rate-this-app prompt: once, after two hours of play (Steam asks when
+	/// quitting, MainMenu.ShouldAskSteamReview). Yes opens the build's store page.
+	/// </summary>
 	public static void AskForReview()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		string storeURL = null;
+		if (buildSettings.IsAmazon())
+		{
+			storeURL = "http://www.amazon.com/gp/mas/dl/android?p=com.selrinex.a10.amazon.crashdrive2";
+		}
+		else if (buildSettings.IsGooglePlay())
+		{
+			storeURL = "https://play.google.com/store/apps/details?id=com.selrinex.a10.google.crashdrive2";
+		}
+		else if (Application.platform == RuntimePlatform.IPhonePlayer)
+		{
+			storeURL = "https://itunes.apple.com/us/app/crash-drive-3d-2/id728452378?ls=1&mt=8";
+		}
+
+		if (storeURL == null || GUIUtils.SP == null || PlayerPrefs.GetInt("AskedForReview", 0) == 1 || PlayerPrefs.GetFloat("playTime", 0f) < 2 * 60 * 60)
+		{
+			return;
+		}
+		PlayerPrefs.SetInt("AskedForReview", 1);
+		GUIUtils.SP.ShowPopupYesNo(Language.Get("MAINMENU_REVIEW_TITLE", "MainMenu"), Language.Get("MAINMENU_REVIEW_TEXT", "MainMenu"), Language.Get("MAINMENU_REVIEW_YES", "MainMenu"), Language.Get("MAINMENU_REVIEW_NO", "MainMenu"), delegate(bool yes)
+		{
+			if (yes)
+			{
+				OpenURL(storeURL);
+			}
+		});
 	}
 }

@@ -20,12 +20,5 @@ public static partial class SceneTable
 			p.minevelTween = studio;
 		});
 		Popups(ui);
-		Add<SpilGamesAPI>(Obj("SpilGamesAPI"));
-		if (GameUtils.IsSteam())
-		{
-			GameObject steam = Obj("Steamworks");
-			Add<SteamManager>(steam);
-			Add<MINEVELSteamworks>(steam);
-		}
 	}
 }

@@ -480,7 +480,8 @@ namespace UnityEngine
 
 		public static void LogException(Exception ex)
 		{
-			string[] stack = (ex.StackTrace ?? "").Split('\n').Take(4).Select(s => s.Trim()).ToArray();
+			string[] stack = (ex.StackTrace ?? "").Split('\n').Select(s => s.Trim())
+				.Where(s => s.Length > 0 && !s.StartsWith("at System.") && !s.StartsWith("at InvokeStub_")).Take(3).ToArray();
 			string text = ex.GetType().Name + ": " + ex.Message + "\n  " + string.Join("\n  ", stack);
 			Exceptions.Add(text);
 			Print(text);
