@@ -14,12 +14,26 @@ public class Combo
 	/// </summary>
 	public void DoTrick(TrickType type)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		DoTrick(type, 1);
 	}
 
+	/// <summary>
+	/// Amounts of the same open trick add up, e.g. Airtime 0.02 s per step. Instant tricks
+	/// (VehicleStunting.instantTricks) are closed at once, so each call counts as a trick of its own.
+	/// </summary>
 	public void DoTrick(TrickType type, float amount)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		Trick trick = GetOpenTrick(type);
+		if (trick == null)
+		{
+			trick = new Trick();
+			trick.trickType = type;
+			tricks.Add(trick);
+		}
+		trick.amount += amount;
+
+		if (System.Array.IndexOf(VehicleStunting.instantTricks, type) != -1)
+			trick.finished = true;
 	}
 
 	/// <summary>
@@ -27,7 +41,9 @@ public class Combo
 	/// </summary>
 	public void FinishTrick(TrickType type)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		Trick trick = GetOpenTrick(type);
+		if (trick != null)
+			trick.finished = true;
 	}
 
 	/// <summary>
@@ -35,6 +51,22 @@ public class Combo
 	/// </summary>
 	public void DoGap(string name, int points)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		Trick trick = new Trick();
+		trick.trickType = TrickType.Gap;
+		trick.amount = 1;
+		trick.score = points;
+		trick.trickString = name;
+		trick.finished = true;
+		tricks.Add(trick);
+	}
+
+	Trick GetOpenTrick(TrickType type)
+	{
+		for (int i = tricks.Count - 1; i >= 0; i--)
+		{
+			if (tricks[i].trickType == type && !tricks[i].finished)
+				return tricks[i];
+		}
+		return null;
 	}
 }

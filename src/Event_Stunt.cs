@@ -1,24 +1,89 @@
 using UnityEngine;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
+/// <summary>
+/// Stunt: the stunt points the local player scores during the event (VehicleStunting's realtime
+/// score, counted from the start of the event). Most points when the time is up wins.
+/// </summary>
 public class Event_Stunt : BaseEvent
 {
+	private VehicleStunting playerStunting;
+	private int startScore;
+
 	public override void EventStart()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		EventGUI.SP.SetScoreTabText(Language.Get("SCORETAB_STUNT", "Game"));
+
+		timeLeft = 120;
+		playerStunting = GameManager.SP.GetPlayer().GetComponent<VehicleStunting>();
+		startScore = playerStunting.GetRealtimeScore();
+		SetupSingleplayer(5000, 1000, Language.Get("EVENT_LOST_SINGLEPLAYER", "Game"));
 	}
 
 	public override void EventFixedUpdate()
 	{
-		throw new System.NotImplementedException(); // SKELETON
 	}
 
 	public override void EventUpdate()
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		UpdateScore();
+
+		if (IsSingleplayer())
+		{
+			EventGUI.SP.SetEventText(Language.Get("EVENTINFO_STUNT_SP1", "Game") + " " + singlePlayerGoal.ToString("N0") +
+			                         "  " + Language.Get("EVENTINFO_STUNT_SP2", "Game") + " " + Language.Get("TIME_LEFT", "Game") + ": ",
+			                         (int)timeLeft);
+		}
+		else
+		{
+			EventGUI.SP.SetEventText(Language.Get("EVENTINFO_STUNT", "Game") + " " + Language.Get("TIME_LEFT", "Game") + ": ", (int)timeLeft);
+		}
+	}
+
+	/// <summary>
+	/// The realtime score includes the sequence still running, at its current multiplier.
+	/// </summary>
+	void UpdateScore()
+	{
+		if (playerStunting != null)
+		{
+			currentScore = Mathf.Max(0, playerStunting.GetRealtimeScore() - startScore);
+		}
 	}
 
 	public override void EventEnd(PhotonPlayer winner)
 	{
-		throw new System.NotImplementedException(); // SKELETON
+		if (!enabled)
+		{
+			return;
+		}
+		enabled = false;
+
+		UpdateScore();
+		Hashtable propertiesToSet = new Hashtable();
+		propertiesToSet["score"] = currentScore;
+		PhotonNetwork.SetPlayerCustomProperties(propertiesToSet);
+
+		CheckSPWin((int)currentScore);
+
+		EventGUI.SP.SetEventText(Language.Get("EVENT_DONE", "Game"));
+		EventGUI.SP.SetEventAnnouncement(Language.Get("EVENT_FINALSCORE", "Game") + ": " + FormatScore(currentScore));
+
+		if (EventManager.SP.ranking == 1 && (!IsSingleplayer() || WonSingleplayer()))
+		{
+			AudioManager.SP.PlaySound("eventwon");
+		}
+		else
+		{
+			AudioManager.SP.PlaySound("event-done");
+		}
+	}
+
+	/// <summary>
+	/// Each full 5000 points earns 1000.
+	/// </summary>
+	public override int GetPlayerReward()
+	{
+		return (int)currentScore / 5000 * 1000;
 	}
 }

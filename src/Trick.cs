@@ -9,4 +9,9 @@ public class Trick
 	public float amount;
 	public int score;
 	public string trickString = "";
+
+	/// <summary>
+	/// Closed by Combo.FinishTrick (instant tricks and gaps close at once); a closed trick takes no more amount.
+	/// </summary>
+	[System.NonSerialized] public bool finished;
 }
