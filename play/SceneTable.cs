@@ -84,10 +84,15 @@ public static partial class SceneTable
 		return names;
 	}
 
-	/// <summary>The player profile object every scene holds, with the inspector's car, tank, colour and camo lists.</summary>
-	public static PlayerManager Profile()
+	/// <summary>
+	/// The player profile, with the inspector's car, tank, colour and camo lists. It lives in scene 0 under the
+	/// page object that keeps itself across loads (the profile's in-memory state, such as the previous room to
+	/// rejoin, outlives scenes), so later scenes find it there and hold no second copy.
+	/// </summary>
+	public static PlayerManager Profile(GameObject parent = null)
 	{
-		return Add<PlayerManager>(Obj("PlayerManager"), p =>
+		if (PlayerManager.SP != null) return PlayerManager.SP;
+		return Add<PlayerManager>(Obj("PlayerManager", parent), p =>
 		{
 			p.carPrefabNames = (string[])CarNames.Clone();
 			p.tankPrefabNames = (string[])TankNames.Clone();

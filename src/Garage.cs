@@ -13,7 +13,7 @@ public class Garage : MonoBehaviour
 	public static bool openNewsVan;
 	
 	public static Garage SP = null;
-	static int origSelectedCar;
+	static int origSelectedCar, origSelectedTank;
 	bool loadingGame;
 	
 	/// <summary>
@@ -38,6 +38,7 @@ public class Garage : MonoBehaviour
 		// The selection is saved before any override below, so BackToMain and
 		// CheckCanPlaySelectedCar can restore it.
 		origSelectedCar = PlayerManager.SP.selectedCar;
+		origSelectedTank = PlayerManager.SP.selectedTank;
 		if (openNewsVan)
 		{
 			// The flag is one-shot and is cleared here so a later visit to the garage opens on the
@@ -371,7 +372,7 @@ public class Garage : MonoBehaviour
 			bool tankUnlocked = PlayerManager.SP.tankUnlocked[ PlayerManager.SP.selectedTank] ;
 			
 			if (!tankUnlocked)
-				PlayerManager.SP.selectedTank = origSelectedCar;
+				PlayerManager.SP.selectedTank = origSelectedTank;
 		}
 	}
 	
@@ -436,7 +437,7 @@ public class Garage : MonoBehaviour
 				MINEVELAnalyticsLayer.TrackEvent( "game.boughtcar", "tankID", PlayerManager.SP.selectedTank + string.Empty);
 				
 				PlayerManager.SP.GiveCash( -tankPrice);
-				origSelectedCar = PlayerManager.SP.selectedTank;
+				origSelectedTank = PlayerManager.SP.selectedTank;
 				PlayerManager.SP.tankUnlocked[ PlayerManager.SP.selectedTank] = true;
 				PlayerManager.SP.SaveInfo();
 				SpawnTank();

@@ -657,6 +657,7 @@ public class MainMenu : MonoBehaviour
     /// </summary>
     public static void RealQuit()
     {
+        PlayerPrefs.Save();
         System.Diagnostics.Process.GetCurrentProcess().Kill();
     }
 	

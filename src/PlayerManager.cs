@@ -293,6 +293,7 @@ public class PlayerManager : MonoBehaviour
 		// With no saved colour a random one is chosen on every load until SavePrefs stores it.
 		color1 = PlayerPrefs.GetInt ("color1", Random.Range (0, allColors.Length));
 		color2 = PlayerPrefs.GetInt ("color2", Random.Range (0, allColors.Length));
+		camo = PlayerPrefs.GetInt ("camo", 0);
 		
 		//stats stuff
 		totalCashEarned = PlayerPrefs.GetInt ("totalCash", GetCash ());

@@ -20,5 +20,10 @@ public static partial class SceneTable
 			p.minevelTween = studio;
 		});
 		Popups(ui);
+		// The page's message target keeps itself (and so its children) across scene loads.
+		GameObject page = Obj("WebCommunication");
+		Add<WebCommunication>(page);
+		Profile(page);
+		Add<AudioManager>(Obj("AudioManager", page));
 	}
 }

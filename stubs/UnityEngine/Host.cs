@@ -629,14 +629,19 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in Running()) Call(mb, "LateUpdate");
 			ResumeCoroutines(2);
 			Input.EndFrame();
+			FlushDestroys();
+			FlushLoad();
+			if (quitPending) Shutdown();
+		}
+
+		static void FlushDestroys()
+		{
 			foreach (KeyValuePair<Object, float> d in destroys.ToList())
 				if (d.Value <= Time.time)
 				{
 					destroys.Remove(d);
 					DestroyNow(d.Key);
 				}
-			FlushLoad();
-			if (quitPending) Shutdown();
 		}
 
 		static IEnumerable<MonoBehaviour> Running()
@@ -684,6 +689,8 @@ namespace UnityEngine
 			}
 			if (arg == null) go.SendMessage(method);
 			else go.SendMessage(method, arg);
+			// A button acts within a frame, so what it destroyed is gone by the next one.
+			FlushDestroys();
 			return true;
 		}
 
