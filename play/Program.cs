@@ -38,12 +38,13 @@ public static class Program
 /// <summary>Starts a fresh run of the game: the scene table, the build flavour, the prefs file, then scene 0.</summary>
 public static class Boot
 {
-	public static void Start(string flavour, string prefsPath)
+	public static void Start(string flavour, string prefsPath, Action beforeScene0 = null)
 	{
 		Host.Reset();
 		SceneTable.Register();
 		Flavour.Apply(flavour);
 		PlayerPrefs.path = prefsPath;
+		if (beforeScene0 != null) beforeScene0();
 		Host.Start();
 	}
 }

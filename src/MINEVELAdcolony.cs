@@ -77,7 +77,7 @@ public class MINEVELAdcolony : MonoBehaviour
             string title = Language.Get("ADCOLONY_TITLE", "Shop");
             string message = Language.Get("ADCOLONY_MSG", "Shop");
             string okButton = Language.Get("CONTINUE", "Game");
-            // With no video the alert shows but volume stays 0 until ResumeSound is called.
+            ResumeSound();
             EtceteraAndroid.showAlert(title, message, okButton);
             Debug.Log("V4VC Ad Not Available");
         }

@@ -166,7 +166,7 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
         // Only a default name is replaced, so a name the player chose is kept.
         if (PlayerManager.SP.isUsingDefaultName)
         {
-            PlayerManager.SP.name = Steamworks.SteamFriends.GetPersonaName();
+            PlayerManager.SP.playerName = Steamworks.SteamFriends.GetPersonaName();
         }
 
         // The argument after one containing "connect_lobby" is taken as a lobby id. If it appears
@@ -495,6 +495,7 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
 
             roomID = SteamMatchmaking.GetLobbyData(steamL, "room");
             SteamMatchmaking.LeaveLobby(steamL);
+            lobby = new CSteamID(0);
             Debug.Log("SteamMatchmaking JOINED GetLobbyData room=" + roomID + " for id=" + steamL);
             if (roomID != string.Empty)
             {

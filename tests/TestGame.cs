@@ -8,11 +8,12 @@ using Xunit;
 /// <summary>Starts the game as play does, with its own PlayerPrefs file, quietly.</summary>
 public static class TestGame
 {
-	public static string Start(string flavour = "desktop", string prefs = null)
+	/// <summary>beforeScene0: a test's own set-up between the fresh start and scene 0 (e.g. starting the Steam stand-in's client).</summary>
+	public static string Start(string flavour = "desktop", string prefs = null, Action beforeScene0 = null)
 	{
 		Host.Echo = false;
 		prefs = prefs ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid() + ".prefs");
-		Boot.Start(flavour, prefs);
+		Boot.Start(flavour, prefs, beforeScene0);
 		return prefs;
 	}
 
