@@ -68,7 +68,7 @@ public static partial class SceneTable
 		return s;
 	}
 
-	/// <summary>The 30 car prefabs: 25-28 are the shady dealer's (levels 0-3), 29 the news van; the others have plain names.</summary>
+	/// <summary>The 30 car prefabs: 25-28 are the shady dealer's (levels 0-3, as GameGUI's shady-car sprite names them), 29 the news van; the others have plain names.</summary>
 	public static readonly string[] CarNames = MakeCarNames();
 	public static readonly string[] TankNames = { "tank_00", "tank_01", "tank_02", "tank_03", "tank_04" };
 
@@ -76,10 +76,10 @@ public static partial class SceneTable
 	{
 		string[] names = new string[30];
 		for (int i = 0; i < 25; i++) names[i] = "vehicle_" + i.ToString("00");
-		names[25] = "vehicle_snow_plow";
-		names[26] = "vehicle_muscle_pimp";
-		names[27] = "vehicle_jeep";
-		names[28] = "vehicle_tank";
+		names[25] = "vehicle_tank";
+		names[26] = "vehicle_jeep";
+		names[27] = "vehicle_muscle_pimp";
+		names[28] = "vehicle_snow_plow";
 		names[29] = "vehicle_news_van";
 		return names;
 	}

@@ -23,6 +23,7 @@ public class DeathZone : MonoBehaviour {
 				
 				if (s != null) {
 					s.EndSequence();
+					s.isStunting = false;
 					s.trickMultiplier = 1;
 				}
 			}

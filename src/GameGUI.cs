@@ -174,9 +174,7 @@ public class GameGUI : MonoBehaviour
             // whatever colour it already had.
             if (f > 0.5f)
             {
-                // These values are on Unity's 0..255 scale, but Color takes 0..1 components, so
-                // anything above 1 is passed through unscaled.
-                completionRingsFound.color = new Color(r, g, 0, 255);
+                completionRingsFound.color = new Color(r / 255f, g / 255f, 0, 1);
             }
 
             // Events
@@ -189,7 +187,7 @@ public class GameGUI : MonoBehaviour
             g = f <= 0.5f ? (int)((f * 2f) * 255f) : 255;
             if (f > 0.5f)
             {
-                completionEvents.color = new Color(r, g, 0, 255);
+                completionEvents.color = new Color(r / 255f, g / 255f, 0, 1);
             }
 
             // Score
@@ -203,7 +201,7 @@ public class GameGUI : MonoBehaviour
             g = f <= 0.5f ? (int)((f * 2f) * 255f) : 255;
             if (f > 0.5f)
             {
-                completionScore.color = new Color(r, g, 0, 255);
+                completionScore.color = new Color(r / 255f, g / 255f, 0, 1);
             }
 
             // The prompt is only shown for level numbers below 3; later levels get an empty line.

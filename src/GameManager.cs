@@ -911,7 +911,7 @@ public class GameManager : Photon.MonoBehaviour
 			{
 				yield break;
 			}
-			if (playerCars != null && playerCars.ContainsKey(PhotonNetwork.masterClient))
+			if (PhotonNetwork.isMasterClient || (playerCars != null && playerCars.ContainsKey(PhotonNetwork.masterClient)))
 			{
 				yield break;
 			}

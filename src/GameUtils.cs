@@ -183,14 +183,15 @@ public static class GameUtils
 
 	/// <summary>
 	/// Instantiates car or tank index (PlayerManager.GetCarOrTankResource) at the transform.
-	/// Outside a level the vehicle is only shown: its PlayerController is switched off, as no one
+	/// Outside a level, and for the shady dealer's rival (whose PlayerController is removed right
+	/// after), the vehicle is not the player's: its PlayerController is switched off, as no one
 	/// drives it and its Start would label it as another player's car.
 	/// </summary>
 	public static GameObject SpawnVehicle(int vehicle, Transform at)
 	{
 		GameObject prefab = (GameObject)Resources.Load(PlayerManager.SP.GetCarOrTankResource(vehicle), typeof(GameObject));
 		GameObject spawned = (GameObject)Object.Instantiate(prefab, at.position, at.rotation);
-		if (!AreWeInGame() && spawned.GetComponent<PlayerController>() != null)
+		if ((!AreWeInGame() || ShadyDealerStart.spawningShadyDealerCar) && spawned.GetComponent<PlayerController>() != null)
 		{
 			spawned.GetComponent<PlayerController>().enabled = false;
 		}

@@ -279,7 +279,7 @@ public class GarageTests
 		// A shady dealer's car the player won may be bought; car 5, owned but above level 1, may not be chosen.
 		ToGarage("desktop", 100000, "car25purchasepossible", 1, "car5unlocked", 1);
 		Press("OnPress_PrevCar", 5);
-		Assert.Contains("CarName: 26. Snow Plow", Screen());
+		Assert.Contains("CarName: 26. Tank", Screen());
 		Assert.Contains("UnlockPrice: $75,000", Screen());
 		Press("OnPress_Unlock");
 		Assert.True(P.cars[25].unlocked);

@@ -739,6 +739,7 @@ namespace UnityEngine
 			if (v == null || v is string || v.GetType().IsValueType || v is Delegate || v is Object) return v;
 			if (v is Array) return ((Array)v).Clone();
 			Type t = v.GetType();
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(HashSet<>)) return Activator.CreateInstance(t, v);
 			if ((v is IList || v is IDictionary) && t.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object copy = Activator.CreateInstance(t);
