@@ -305,36 +305,16 @@ public static class GameUtils
 	}
 
 	/// <summary>
-	/// The mobile stores' rate-this-app prompt: once, after two hours of play (Steam asks when
-	/// quitting, MainMenu.ShouldAskSteamReview). Yes opens the build's store page.
+	/// The Android stores' rate-this-app prompt, through prime31 Etcetera's review request: the plugin
+	/// asks once the game has been launched and played long enough, and opens the store's page for
+	/// this app (Steam asks when quitting instead, MainMenu.ShouldAskSteamReview).
 	/// </summary>
 	public static void AskForReview()
 	{
-		string storeURL = null;
-		if (buildSettings.IsAmazon())
-		{
-			storeURL = "http://www.amazon.com/gp/mas/dl/android?p=com.selrinex.a10.amazon.crashdrive2";
-		}
-		else if (buildSettings.IsGooglePlay())
-		{
-			storeURL = "https://play.google.com/store/apps/details?id=com.selrinex.a10.google.crashdrive2";
-		}
-		else if (Application.platform == RuntimePlatform.IPhonePlayer)
-		{
-			storeURL = "https://itunes.apple.com/us/app/crash-drive-3d-2/id728452378?ls=1&mt=8";
-		}
-
-		if (storeURL == null || GUIUtils.SP == null || PlayerPrefs.GetInt("AskedForReview", 0) == 1 || PlayerPrefs.GetFloat("playTime", 0f) < 2 * 60 * 60)
+		if (Application.platform != RuntimePlatform.Android)
 		{
 			return;
 		}
-		PlayerPrefs.SetInt("AskedForReview", 1);
-		GUIUtils.SP.ShowPopupYesNo(Language.Get("MAINMENU_REVIEW_TITLE", "MainMenu"), Language.Get("MAINMENU_REVIEW_TEXT", "MainMenu"), Language.Get("MAINMENU_REVIEW_YES", "MainMenu"), Language.Get("MAINMENU_REVIEW_NO", "MainMenu"), delegate(bool yes)
-		{
-			if (yes)
-			{
-				OpenURL(storeURL);
-			}
-		});
+		EtceteraAndroid.askForReview(3, 2, Language.Get("MAINMENU_REVIEW_TITLE", "MainMenu"), Language.Get("MAINMENU_REVIEW_TEXT", "MainMenu"), buildSettings.IsAmazon());
 	}
 }

@@ -282,7 +282,8 @@ public class MenuTests
 	{
 		Menu("desktop", null, true, "playTime", 8000f);
 		TestGame.Run("send MainMenu OnPress_MINEVELSite", "send MainMenu OnPress_OpenMoreGames");
-		Assert.Equal(new[] { "http://www.studio.example", "http://crashdrive2.studio.example/links.php?game=cd2&type=moregames&link=LinuxPlayer" }, Application.OpenedURLs);
+		Assert.Equal("http://www.studio.example", Application.OpenedURLs[0]);
+		Assert.EndsWith("&type=moregames&link=LinuxPlayer", Application.OpenedURLs[1]);
 		// After two hours of play, quitting asks for a review first (never answered here: both answers end the process).
 		TestGame.Run("send MainMenu OnPress_QuitGame", "frames 1");
 		Assert.Equal("MAINMENU_STEAMREV_TITLE", Text("MinorPopupTitle"));

@@ -184,7 +184,7 @@ public class PlatformTests : IDisposable
 		int cash = PlayerManager.SP.GetCash();
 
 		TestGame.Run("send MainMenu OnPress_OpenFreeCredits", "send SDKs StartVideo", "frames 1");
-		Assert.Single(EtceteraAndroid.requests); // "no video" alert
+		Assert.StartsWith("showAlert ADCOLONY_TITLE", EtceteraAndroid.requests.Last()); // "no video" alert
 		Assert.Single(AdColony.requests);
 		Assert.Equal(1f, AudioListener.volume);
 
