@@ -54,7 +54,7 @@ public class BaseEvent : Photon.MonoBehaviour
 		bool NotConnectedOrIsAlone = PhotonNetwork.room != null && !(PhotonNetwork.room.playerCount > 1);
 		if(NotConnectedOrIsAlone)
 		{
-			failedText = singlePfailedText;
+			singlePfailedText = failedText;
 			singlePlayerGoal = PlayerPrefs.GetInt("eventSP" + this.GetEventName(), defaultTarget);
 			// Positive targetChange means higher scores are better, so the stored goal never drops
 			// below the default; otherwise it never rises above it.

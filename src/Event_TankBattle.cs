@@ -539,7 +539,6 @@ public class Event_TankBattle : BaseEvent
         Hashtable hashtab = new Hashtable();
         hashtab["deaths"] = tempDeaths + 1;
         PhotonNetwork.SetPlayerCustomProperties(hashtab);
-        killStreak = 0;
     }
 
     public void WeKilled()

@@ -3,7 +3,7 @@ using UnityEngine;
 public static partial class SceneTable
 {
 	/// <summary>
-	/// A car level's event objects: two race tracks east of the spawn lanes (EventManager.raceTrackFirstCheckpoints),
+	/// A car level's event objects: two race tracks east of the ramps (EventManager.raceTrackFirstCheckpoints),
 	/// each a ring of RaceCheckpoint gates, and the Tag event's stunt props ("StuntObjects"): two kicker ramps
 	/// straight on past the big jump, each piece a prop. Collect drops its coins round the player and Find the gap
 	/// uses the level's gaps, so neither needs objects here; the tank level has none.
@@ -14,8 +14,8 @@ public static partial class SceneTable
 		EventManager events = GameObject.Find("GameManager").GetComponent<EventManager>();
 		events.raceTrackFirstCheckpoints = new[]
 		{
-			Track(root, 1, new Vector3(850f, 0f, 250f), new Vector3(850f, 0f, 550f), new Vector3(1050f, 0f, 550f), new Vector3(1050f, 0f, 250f)),
-			Track(root, 2, new Vector3(850f, 0f, 750f), new Vector3(850f, 0f, 1050f), new Vector3(1100f, 0f, 900f))
+			Track(root, 1, new Vector3(1000f, 0f, 250f), new Vector3(1000f, 0f, 550f), new Vector3(1200f, 0f, 550f), new Vector3(1200f, 0f, 250f)),
+			Track(root, 2, new Vector3(1000f, 0f, 750f), new Vector3(1000f, 0f, 1050f), new Vector3(1250f, 0f, 900f))
 		};
 		GameObject props = Obj("StuntObjects", root);
 		Kicker(props, "KickerA", new Vector3(500f, 0f, 650f));
@@ -23,7 +23,7 @@ public static partial class SceneTable
 	}
 
 	/// <summary>A ring of gates through the ground points, in order; the first is "First CheckPoint n". Each gate is a
-	/// 20×10×4 trigger centred 5 m up, facing between the legs it joins, with its ring renderer.</summary>
+	/// 40×10×4 trigger centred 5 m up, facing between the legs it joins, with its ring renderer.</summary>
 	static GameObject Track(GameObject root, int n, params Vector3[] points)
 	{
 		GameObject track = Obj("RaceTrack" + n, root);
@@ -31,7 +31,7 @@ public static partial class SceneTable
 		for (int i = 0; i < points.Length; i++)
 		{
 			Vector3 prev = points[(i + points.Length - 1) % points.Length], next = points[(i + 1) % points.Length];
-			GameObject gate = Box(i == 0 ? "First CheckPoint " + n : "CheckPoint " + n + "." + i, track, points[i] + Vector3.up * 5f, new Vector3(20f, 10f, 4f), true);
+			GameObject gate = Box(i == 0 ? "First CheckPoint " + n : "CheckPoint " + n + "." + i, track, points[i] + Vector3.up * 5f, new Vector3(40f, 10f, 4f), true);
 			gate.transform.rotation = Quaternion.LookRotation((next - points[i]).normalized + (points[i] - prev).normalized);
 			MeshRenderer ring = Add<MeshRenderer>(Obj("Ring", gate));
 			int index = i;
