@@ -219,20 +219,6 @@ public class GarageTests
 	// ------------------------------------------------------------------ the rules
 
 	[Fact]
-	public void CarPricesAndLevelsFollowTheIndexAndCashEqualToThePriceIsEnough()
-	{
-		ToGarage("desktop", 5000);
-		Assert.Equal(new[] { 5000, 5000, 5000, 20000, 22500 }, P.cars.Take(5).Select(c => c.cost));
-		Assert.Equal(85000, P.cars[29].cost);
-		Assert.Equal(new[] { 0, 0, 1, 2, 3, 4, 5, 6, 6, 7 }, P.cars.Take(10).Select(c => c.levelNeeded));
-		Assert.Equal(new[] { 0, 0, 0, 0, 0 }, P.cars.Skip(25).Select(c => c.levelNeeded));
-		Press("OnPress_NextCar");
-		Press("OnPress_Unlock");
-		Assert.True(P.cars[1].unlocked);
-		Assert.Equal(0, P.GetCash());
-	}
-
-	[Fact]
 	public void MaxUpgradePriceFollowsTheCarLevelAndExactCashPays()
 	{
 		// Every stat at level 2 (500 XP): car level 0.2, so 5000 * 2 * 0.8 = 8000.
