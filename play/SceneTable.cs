@@ -121,6 +121,34 @@ public static partial class SceneTable
 		});
 	}
 
+	/// <summary>The coin shop window (hidden by ShopGUI.Awake): its cash, the ad text, the cash/booster/bundle panels and tabs.</summary>
+	public static ShopGUI ShopWindow(GameObject ui)
+	{
+		GameObject shopGo = Obj("ShopGUI", ui);
+		GameObject window = Obj("ShopWindow", shopGo);
+		return Add<ShopGUI>(shopGo, s =>
+		{
+			s.mainPanel = Add<UIPanel>(window);
+			s.cashText = Label(window, "ShopCash");
+			s.adTextGO = Label(window, "ShopAdText", "SHOP_REMOVEADS").gameObject;
+			s.cashPanel = Add<UIPanel>(Obj("CashPanel", window));
+			s.boosterPanel = Add<UIPanel>(Obj("BoosterPanel", window));
+			s.bundlesPanel = Add<UIPanel>(Obj("BundlesPanel", window));
+			s.boosterGO = Obj("BoosterTab", window);
+			s.bundlesGO = Obj("BundlesTab", window);
+		});
+	}
+
+	/// <summary>A fader: a hidden panel whose TweenAlpha fades it in once activated, then sends method to receiver (the scene's tween callback).</summary>
+	public static UIPanel Fader(GameObject parent, string name, GameObject receiver, string method)
+	{
+		GameObject go = Obj(name, parent);
+		UIPanel panel = Add<UIPanel>(go, p => p.alpha = 0f);
+		Add<TweenAlpha>(go, t => { t.from = 0f; t.to = 1f; t.duration = 0.5f; t.eventReceiver = receiver; t.callWhenFinished = method; });
+		go.SetActive(false);
+		return panel;
+	}
+
 	/// <summary>A plain solid box (ground, ramp, wall): a BoxCollider of that size.</summary>
 	public static GameObject Box(string name, GameObject parent, Vector3 position, Vector3 size, bool trigger = false)
 	{

@@ -94,7 +94,7 @@ public static partial class SceneTable
 		OptionsGUI options = Options(ui);
 		HUD(ui, gameManager, options, mobile);
 		EventHUD(ui);
-		Shop(ui);
+		ShopWindow(ui);
 		GameObject tutorial = Obj("TutorialGUI", ui);
 		GameObject tutorialPanel = Obj("TutorialPanel", tutorial);
 		Add<TutorialGUI>(tutorial, t => { t.tutorialPanel = tutorialPanel; t.tutorialLabel = Label(tutorialPanel, "TutorialLabel"); });
@@ -166,14 +166,12 @@ public static partial class SceneTable
 		GameObject menu = Obj("Menu", go);
 		GameObject menuBG = Obj("MenuBG", go);
 		GameObject fade = Obj("FadePanel", go);
-		GameObject fadeOut = Obj("FadeOut", go);
-		GameObject fadeOutGarage = Obj("FadeOutGarage", go);
+		// The fades end by telling the game manager to leave.
+		GameObject fadeOut = Fader(go, "FadeOut", gameManager, "QuitTheGame").gameObject;
+		GameObject fadeOutGarage = Fader(go, "FadeOutGarage", gameManager, "GoGarage").gameObject;
 		GameObject shady = Obj("ShadyDealerPanel", go);
-		foreach (GameObject panel in new[] { ingame, menu, menuBG, fade, fadeOut, fadeOutGarage, shady }) Add<UIPanel>(panel);
-		// The fades end by telling the game manager to leave (as the scene's tween callbacks do).
-		Add<TweenAlpha>(fadeOut, t => { t.from = 0f; t.to = 1f; t.duration = 0.5f; t.eventReceiver = gameManager; t.callWhenFinished = "QuitTheGame"; });
-		Add<TweenAlpha>(fadeOutGarage, t => { t.from = 0f; t.to = 1f; t.duration = 0.5f; t.eventReceiver = gameManager; t.callWhenFinished = "GoGarage"; });
-		foreach (GameObject hidden in new[] { menu, menuBG, fadeOut, fadeOutGarage, shady }) hidden.SetActive(false);
+		foreach (GameObject panel in new[] { ingame, menu, menuBG, fade, shady }) Add<UIPanel>(panel);
+		foreach (GameObject hidden in new[] { menu, menuBG, shady }) hidden.SetActive(false);
 
 		GameObject cash = Obj("CashIndicator", ingame);
 		Sprite(cash, "Sprite (cashBackground)", "cash_background_shop");
@@ -349,23 +347,5 @@ public static partial class SceneTable
 		Sprite(b, name + "Sprite", name.ToLower());
 		Add<MobileInput>(b, i => i.button = part);
 		return b;
-	}
-
-	/// <summary>The coin shop window (ShopGUI) the HUD's cash button opens.</summary>
-	static void Shop(GameObject ui)
-	{
-		GameObject go = Obj("ShopGUI", ui);
-		GameObject main = Obj("ShopPanel", go);
-		Add<ShopGUI>(go, s =>
-		{
-			s.mainPanel = Add<UIPanel>(main);
-			s.cashText = Label(main, "ShopCash");
-			s.cashPanel = Add<UIPanel>(Obj("CashPanel", main));
-			s.boosterPanel = Add<UIPanel>(Obj("BoosterPanel", main));
-			s.bundlesPanel = Add<UIPanel>(Obj("BundlesPanel", main));
-			s.boosterGO = s.boosterPanel.gameObject;
-			s.bundlesGO = s.bundlesPanel.gameObject;
-			s.adTextGO = Obj("AdText", main);
-		});
 	}
 }

@@ -233,8 +233,10 @@ public static partial class SceneTable
 			g.popupYesLabel = Label(minor, "MinorPopupYes");
 			g.popupNoLabel = Label(minor, "MinorPopupNo");
 
-			g.playFader = MenuFader(guiGo, "PlayFader", "PlayLoading", mainMenuGo, "PlayLevel", out g.playLoadingLabel);
-			g.garageFader = MenuFader(guiGo, "GarageFader", "GarageLoading", mainMenuGo, "GoGarage", out g.garageLoadingLabel);
+			g.playFader = Fader(guiGo, "PlayFader", mainMenuGo, "PlayLevel");
+			g.playLoadingLabel = Label(g.playFader.gameObject, "PlayLoading", "LOADING");
+			g.garageFader = Fader(guiGo, "GarageFader", mainMenuGo, "GoGarage");
+			g.garageLoadingLabel = Label(g.garageFader.gameObject, "GarageLoading", "LOADING");
 			g.levelFadeIn = levelFadePanel;
 			g.levelFadeInAlpha = fadeIn;
 			g.levelFadeOutAlpha = fadeOut;
@@ -272,19 +274,7 @@ public static partial class SceneTable
 		});
 
 		// ---- the coin shop window
-		GameObject shopGo = Obj("ShopGUI", ui);
-		GameObject window = Obj("ShopWindow", shopGo);
-		Add<ShopGUI>(shopGo, s =>
-		{
-			s.mainPanel = Add<UIPanel>(window);
-			s.cashText = Label(window, "ShopCash");
-			s.adTextGO = Label(window, "ShopAdText", "SHOP_REMOVEADS").gameObject;
-			s.cashPanel = Add<UIPanel>(Obj("CashPanel", window));
-			s.boosterPanel = Add<UIPanel>(Obj("BoosterPanel", window));
-			s.bundlesPanel = Add<UIPanel>(Obj("BundlesPanel", window));
-			s.boosterGO = Obj("BoosterTab", window);
-			s.bundlesGO = Obj("BundlesTab", window);
-		});
+		ShopWindow(ui);
 
 		Add<TutorialGUI>(Obj("TutorialGUI", ui));
 		Popups(ui);
@@ -317,16 +307,5 @@ public static partial class SceneTable
 		UILabel l = Label(parent, name);
 		Add<TweenAlpha>(l.gameObject, t => { t.from = 1f; t.to = 0f; t.duration = 0.5f; t.enabled = false; });
 		return l;
-	}
-
-	/// <summary>A hidden fader panel with its loading label: activated, it fades in and then sends method to receiver.</summary>
-	static UIPanel MenuFader(GameObject parent, string name, string labelName, GameObject receiver, string method, out UILabel loading)
-	{
-		GameObject go = Obj(name, parent);
-		loading = Label(go, labelName, "LOADING");
-		UIPanel panel = Add<UIPanel>(go, p => p.alpha = 0f);
-		Add<TweenAlpha>(go, t => { t.from = 0f; t.to = 1f; t.duration = 0.5f; t.eventReceiver = receiver; t.callWhenFinished = method; });
-		go.SetActive(false);
-		return panel;
 	}
 }
