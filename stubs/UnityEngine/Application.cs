@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static string srcValue = "";
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool runInBackground;
-		public static int targetFrameRate = -1;
 		/// <summary>What the scripts asked of the outside: URLs opened, page scripts evaluated, screenshots.</summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
 		public static readonly List<string> ExternalCalls = new List<string>();
@@ -28,8 +27,6 @@ namespace UnityEngine
 		public static int levelCount { get { return Host.Scenes.Count; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static string dataPath { get { return Environment.CurrentDirectory; } }
-		public static string persistentDataPath { get { return Environment.CurrentDirectory; } }
 
 		public static void LoadLevel(int index) { Host.RequestLoad(index); }
 		public static void LoadLevel(string name) { Host.RequestLoad(Host.Scenes.FindIndex(s => s.name == name)); }
@@ -65,18 +62,15 @@ namespace UnityEngine
 		internal static int frameCountValue;
 		public static float time { get { return timeValue; } }
 		public static float deltaTime { get { return deltaTimeValue; } }
-		public static float smoothDeltaTime { get { return deltaTimeValue; } }
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
 		public static int frameCount { get { return frameCountValue; } }
 		public static float realtimeSinceStartup { get { return realtime; } }
 		public static float timeSinceLevelLoad { get { return timeValue - levelLoadTime; } }
-		public static float fixedTime { get { return timeValue; } }
 	}
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
 		public static void Log(object message) { Host.Print(message == null ? "Null" : message.ToString()); }
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Host.Print("Warning: " + message); }
@@ -90,7 +84,6 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	public static class Screen
@@ -99,8 +92,6 @@ namespace UnityEngine
 		public static int height = 720;
 		public static bool fullScreen;
 		public static bool showCursor = true;
-		public static bool lockCursor;
-		public static float dpi { get { return 96f; } }
 	}
 
 	public static class Resources
@@ -118,19 +109,15 @@ namespace UnityEngine
 	{
 		public static string deviceModel { get { return "PC"; } }
 		public static string deviceName { get { return "Desktop PC"; } }
-		public static string deviceUniqueIdentifier { get { return "0000-desktop"; } }
-		public static string operatingSystem { get { return "Linux"; } }
 		public static int graphicsMemorySize { get { return 1024; } }
 		public static int graphicsPixelFillrate { get { return 10000; } }
 		public static int systemMemorySize { get { return 8192; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
 	public static class QualitySettings
 	{
 		static int level = 3;
 		public static int GetQualityLevel() { return level; }
-		public static void SetQualityLevel(int index) { level = index; }
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 	}
 }

@@ -674,9 +674,7 @@ namespace UnityEngine
 		/// <summary>Holds or releases a key (a KeyCode name) or an Input Manager button (any other name).</summary>
 		public static void SetKey(string name, bool down) { Input.Set(name, down); }
 		public static void SetAxis(string name, float value) { Input.axes[name] = value; }
-		public static void SetMouse(Vector3 position) { Input.mousePos = position; }
 		public static void SetTouches(params Touch[] touches) { Input.touchList = touches; }
-		public static void SetJoysticks(params string[] names) { Input.joysticks = names; }
 
 		/// <summary>Sends a message as an NGUI button or the page would, to the GameObject of that name.</summary>
 		public static bool Send(string objectName, string method, string arg)

@@ -53,27 +53,21 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key.ToString()); }
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key.ToString()); }
-		public static bool GetKeyUp(KeyCode key) { return released.Contains(key.ToString()); }
 		public static bool GetKey(string name) { return GetKey(Key(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(Key(name)); }
 		static KeyCode Key(string name) { KeyCode k; return Enum.TryParse(name.Replace(" ", ""), true, out k) ? k : KeyCode.None; }
 
 		public static bool GetButton(string name) { return held.Contains(name); }
 		public static bool GetButtonDown(string name) { return pressed.Contains(name); }
-		public static bool GetButtonUp(string name) { return released.Contains(name); }
 		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
 		public static float GetAxisRaw(string name) { return GetAxis(name); }
 
 		public static bool GetMouseButton(int button) { return held.Contains("Mouse" + button); }
 		public static bool GetMouseButtonDown(int button) { return pressed.Contains("Mouse" + button); }
-		public static bool GetMouseButtonUp(int button) { return released.Contains("Mouse" + button); }
 		public static Vector3 mousePosition { get { return mousePos; } }
 
 		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return pressed.Count > 0; } }
 		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
-		public static int touchCount { get { return touchList.Length; } }
-		public static Touch GetTouch(int index) { return touchList[index]; }
 		public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
 	}

@@ -56,8 +56,6 @@ namespace UnityEngine
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-		public static Vector3 Project(Vector3 v, Vector3 n) { float d = Dot(n, n); return d < 1e-9f ? zero : n * (Dot(v, n) / d); }
-		public static Vector3 ClampMagnitude(Vector3 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
 		public static Vector3 MoveTowards(Vector3 a, Vector3 b, float maxDelta)
 		{
 			Vector3 d = b - a; float m = d.magnitude;
@@ -241,10 +239,6 @@ namespace UnityEngine
 			Vector3 r = q * new Vector3(s.x, 0, 0), u = q * new Vector3(0, s.y, 0), f = q * new Vector3(0, 0, s.z);
 			return new Matrix4x4 { m00 = r.x, m10 = r.y, m20 = r.z, m01 = u.x, m11 = u.y, m21 = u.z, m02 = f.x, m12 = f.y, m22 = f.z, m03 = p.x, m13 = p.y, m23 = p.z, m33 = 1 };
 		}
-		public Vector3 MultiplyPoint(Vector3 v)
-		{
-			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13, m20 * v.x + m21 * v.y + m22 * v.z + m23);
-		}
 	}
 
 	public struct Color
@@ -261,7 +255,6 @@ namespace UnityEngine
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
 		public static Color grey { get { return gray; } }
 		public static Color magenta { get { return new Color(1, 0, 1, 1); } }
-		public static Color cyan { get { return new Color(0, 1, 1, 1); } }
 		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 		public static Color Lerp(Color x, Color y, float t)
 		{
@@ -302,21 +295,11 @@ namespace UnityEngine
 			Vector3 d = p - center;
 			return Math.Abs(d.x) <= extents.x && Math.Abs(d.y) <= extents.y && Math.Abs(d.z) <= extents.z;
 		}
-		public bool Intersects(Bounds o)
-		{
-			return min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y && min.z <= o.max.z && max.z >= o.min.z;
-		}
-		public void Encapsulate(Bounds o)
-		{
-			Vector3 lo = Vector3.Min(min, o.min), hi = Vector3.Max(max, o.max);
-			center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f;
-		}
 	}
 
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
-		public const float Infinity = float.PositiveInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public const float Epsilon = float.Epsilon;
@@ -337,7 +320,6 @@ namespace UnityEngine
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }
-		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
@@ -348,12 +330,6 @@ namespace UnityEngine
 		{
 			return Math.Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta;
 		}
-		public static float DeltaAngle(float cur, float target)
-		{
-			float d = Repeat(target - cur, 360f);
-			return d > 180f ? d - 360f : d;
-		}
-		public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-6f); }
 	}
 
 	public static class Random
@@ -371,11 +347,6 @@ namespace UnityEngine
 				do { v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); } while (v.sqrMagnitude > 1f || v.sqrMagnitude < 1e-4f);
 				return v.normalized;
 			}
-		}
-		public static Vector3 insideUnitSphere { get { return onUnitSphere * value; } }
-		public static Vector2 insideUnitCircle
-		{
-			get { float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); }
 		}
 		public static int seed { set { rng = new System.Random(value); } }
 	}

@@ -42,10 +42,6 @@ namespace UnityEngine
 			if (obj == null) return;
 			Host.ScheduleDestroy(obj, Time.time + t);
 		}
-		public static void DestroyImmediate(Object obj)
-		{
-			if (obj != null) Host.DestroyNow(obj);
-		}
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
@@ -219,7 +215,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			return Host.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
@@ -281,13 +276,11 @@ namespace UnityEngine
 				Host.EnabledChanged(this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledFlag && go != null && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal bool awoken, started, startQueued;
-		public bool useGUILayout = true;
 
 		public static void print(object message) { Debug.Log(message); }
 
@@ -305,7 +298,6 @@ namespace UnityEngine
 			return e == null ? null : Host.StartCoroutine(this, e, methodName);
 		}
 		public void StopCoroutine(string methodName) { Host.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { Host.StopCoroutines(this, null); }
 
 		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
@@ -332,10 +324,7 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 	}
 }

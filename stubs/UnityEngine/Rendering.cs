@@ -34,14 +34,12 @@ namespace UnityEngine
 		public Color GetColor(string propertyName) { Color c; return propertyName == "_Color" ? color : colors.TryGetValue(propertyName, out c) ? c : Color.black; }
 		public void SetTexture(string propertyName, Texture t) { if (propertyName == "_MainTex") mainTexture = t; textures[propertyName] = t; }
 		public Texture GetTexture(string propertyName) { Texture t; return propertyName == "_MainTex" ? mainTexture : textures.TryGetValue(propertyName, out t) ? t : null; }
-		public bool HasProperty(string propertyName) { return true; }
 	}
 
 	public class Renderer : Component
 	{
 		public bool enabled = true;
 		public bool castShadows = true;
-		public bool receiveShadows = true;
 		// Unity hands out an instance of the shared materials the first time `material(s)` is read.
 		Material[] shared = { new Material() };
 		bool instanced;
@@ -67,14 +65,10 @@ namespace UnityEngine
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
-	public class TrailRenderer : Renderer { public float time = 1f; }
 
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-		public int cullingMask = -1;
 		public float depth;
 		public static Camera main
 		{
@@ -98,11 +92,6 @@ namespace UnityEngine
 			float sy = local.y / (z * h), sx = local.x / (z * h * Screen.width / Screen.height);
 			return new Vector3((sx + 1f) * 0.5f * Screen.width, (sy + 1f) * 0.5f * Screen.height, local.z);
 		}
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 s = WorldToScreenPoint(position);
-			return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-		}
 	}
 
 	public enum LightType { Spot, Directional, Point }
@@ -110,7 +99,6 @@ namespace UnityEngine
 	{
 		public LightType type = LightType.Point;
 		public Color color = Color.white;
-		public float intensity = 1f;
 		public float range = 10f;
 	}
 
@@ -126,7 +114,6 @@ namespace UnityEngine
 		public bool loop;
 		public bool playOnAwake = true;
 		public bool mute;
-		public float minDistance = 1f, maxDistance = 500f;
 		public bool isPlaying { get; private set; }
 		/// <summary>Every clip this source played, for the host to read.</summary>
 		public readonly List<string> played = new List<string>();
@@ -136,7 +123,6 @@ namespace UnityEngine
 		public void Pause() { isPlaying = false; }
 		public void PlayOneShot(AudioClip c) { played.Add(c == null ? "" : c.name); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
 	}
 	public class AudioListener : Behaviour
 	{
@@ -149,22 +135,16 @@ namespace UnityEngine
 		public bool enabled = true;
 		public bool emit = true;
 		public float minEmission = 50f, maxEmission = 50f;
-		public float minSize = 0.1f, maxSize = 0.1f;
 		public void Emit() { }
 		public void Emit(int count) { }
-		public void ClearParticles() { }
 	}
 	public class ParticleSystem : Component
 	{
 		bool playing;
 		public bool playOnAwake = true;
 		public bool loop = true;
-		public float emissionRate = 10f;
-		public bool enableEmission = true;
-		public Color startColor = Color.white;
 		public bool isPlaying { get { return playing; } }
 		public bool isStopped { get { return !playing; } }
-		public bool isPaused { get { return false; } }
 		public void Play() { playing = true; }
 		public void Play(bool withChildren) { playing = true; }
 		public void Stop() { playing = false; }
@@ -182,18 +162,7 @@ namespace UnityEngine
 		public static void DrawRay(Ray r) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 
-	public class Font : Object { }
-	public class Mesh : Object { }
-	public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
-	public class Animation : Behaviour
-	{
-		public bool isPlaying { get; private set; }
-		public bool Play() { isPlaying = true; return true; }
-		public bool Play(string name) { isPlaying = true; return true; }
-		public void Stop() { isPlaying = false; }
-	}
 }

@@ -36,7 +36,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
-		public void DetachChildren() { foreach (Transform c in new List<Transform>(children)) c.parent = null; }
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 		internal IEnumerable<Transform> Subtree()
 		{
