@@ -259,6 +259,7 @@ namespace UnityEngine
 			Application.loadedLevelIndex = index;
 			Application.loadedLevelNameValue = Scenes[index].name;
 			Time.levelLoadTime = Time.time;
+			Print("(scene " + index + ": " + Scenes[index].name + ")");
 			Build(Scenes[index].build);
 			if (!sendLoaded) return;
 			foreach (MonoBehaviour mb in behaviours.ToList())
