@@ -191,6 +191,23 @@ public class BaseEvent : Photon.MonoBehaviour
             PhotonNetwork.SetPlayerCustomProperties(propertiesToSet);
         }
     }
+
+    /// <summary>
+    /// Ends an event scored by currentScore: the final score is sent at once, the singleplayer goal
+    /// checked, and the result shown and sounded.
+    /// </summary>
+    protected void EndWithFinalScore()
+    {
+        Hashtable propertiesToSet = new Hashtable();
+        propertiesToSet["score"] = currentScore;
+        PhotonNetwork.SetPlayerCustomProperties(propertiesToSet);
+
+        CheckSPWin((int)currentScore);
+
+        EventGUI.SP.SetEventText(Language.Get("EVENT_DONE", "Game"));
+        EventGUI.SP.SetEventAnnouncement(Language.Get("EVENT_FINALSCORE", "Game") + ": " + FormatScore(currentScore));
+        AudioManager.SP.PlaySound(EventManager.SP.ranking == 1 && (!IsSingleplayer() || WonSingleplayer()) ? "eventwon" : "event-done");
+    }
     #endregion
 
     #region getters and formatters

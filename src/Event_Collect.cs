@@ -95,24 +95,7 @@ public class Event_Collect : BaseEvent
 		enabled = false;
 
 		RemoveCoins();
-
-		Hashtable propertiesToSet = new Hashtable();
-		propertiesToSet["score"] = currentScore;
-		PhotonNetwork.SetPlayerCustomProperties(propertiesToSet);
-
-		CheckSPWin((int)currentScore);
-
-		EventGUI.SP.SetEventText(Language.Get("EVENT_DONE", "Game"));
-		EventGUI.SP.SetEventAnnouncement(Language.Get("EVENT_FINALSCORE", "Game") + ": " + currentScore);
-
-		if (EventManager.SP.ranking == 1 && (!IsSingleplayer() || WonSingleplayer()))
-		{
-			AudioManager.SP.PlaySound("eventwon");
-		}
-		else
-		{
-			AudioManager.SP.PlaySound("event-done");
-		}
+		EndWithFinalScore();
 	}
 
 	void OnDestroy()

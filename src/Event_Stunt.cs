@@ -60,23 +60,7 @@ public class Event_Stunt : BaseEvent
 		enabled = false;
 
 		UpdateScore();
-		Hashtable propertiesToSet = new Hashtable();
-		propertiesToSet["score"] = currentScore;
-		PhotonNetwork.SetPlayerCustomProperties(propertiesToSet);
-
-		CheckSPWin((int)currentScore);
-
-		EventGUI.SP.SetEventText(Language.Get("EVENT_DONE", "Game"));
-		EventGUI.SP.SetEventAnnouncement(Language.Get("EVENT_FINALSCORE", "Game") + ": " + FormatScore(currentScore));
-
-		if (EventManager.SP.ranking == 1 && (!IsSingleplayer() || WonSingleplayer()))
-		{
-			AudioManager.SP.PlaySound("eventwon");
-		}
-		else
-		{
-			AudioManager.SP.PlaySound("event-done");
-		}
+		EndWithFinalScore();
 	}
 
 	/// <summary>
