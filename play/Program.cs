@@ -77,6 +77,11 @@ public static class Commands
 				if (p.Length < 3) { Host.Print("usage: axis NAME VALUE"); break; }
 				Host.SetAxis(p[1], float.Parse(p[2], System.Globalization.CultureInfo.InvariantCulture));
 				break;
+			case "touch":
+				// The screen positions X,Y held from now on; none lifts every finger.
+				Host.SetTouches(p.Skip(1).Select(t => t.Split(',')).Select(xy => new Touch { position = new Vector2(
+					float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture)) }).ToArray());
+				break;
 			case "screen":
 				foreach (string s in ScreenText()) Host.Print("  " + s);
 				break;
@@ -84,7 +89,7 @@ public static class Commands
 				Application.LoadLevel(int.Parse(p[1]));
 				Host.FlushLoad();
 				break;
-			default: Host.Print("Unknown command: " + p[0] + " (frames, seconds, send, type, key, axis, screen, load, quit)"); break;
+			default: Host.Print("Unknown command: " + p[0] + " (frames, seconds, send, type, key, axis, touch, screen, load, quit)"); break;
 		}
 	}
 

@@ -89,9 +89,8 @@ public static partial class SceneTable
 	/// page object that keeps itself across loads (the profile's in-memory state, such as the previous room to
 	/// rejoin, outlives scenes), so later scenes find it there and hold no second copy.
 	/// </summary>
-	public static PlayerManager Profile(GameObject parent = null)
+	public static PlayerManager Profile(GameObject parent)
 	{
-		if (PlayerManager.SP != null) return PlayerManager.SP;
 		return Add<PlayerManager>(Obj("PlayerManager", parent), p =>
 		{
 			p.carPrefabNames = (string[])CarNames.Clone();

@@ -32,18 +32,19 @@ public class Achievements : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The achievement list names no combo achievement, so a combo unlocks nothing.
+	/// After every combo: MAX_COMBO_MULTIPLIER once the multiplier reaches its top (5).
 	/// </summary>
 	public void CheckCombo(Combo combo, int multiplier)
 	{
+		CheckAchievement(Achievement.MAX_COMBO_MULTIPLIER, multiplier >= 5);
 	}
 
 	/// <summary>
-	/// The list names no achievement for lifetime wins (WIN_RACE_AGAINST_3 is checked by
-	/// EventManager itself), so this unlocks nothing.
+	/// After every won event, with the lifetime wins.
 	/// </summary>
 	public void CheckEventsWon(int lifetimeWins)
 	{
+		CheckAchievement(Achievement.WIN_25_EVENTS, lifetimeWins >= 25);
 	}
 
 	/// <summary>

@@ -239,6 +239,7 @@ public class Garage : MonoBehaviour
 	void BackToMain()
 	{
 		PlayerManager.SP.selectedCar = origSelectedCar;
+		PlayerManager.SP.SaveInfo();
 		
 		GUIUtils.EnableLoadingWheel();
 		

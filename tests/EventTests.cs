@@ -27,11 +27,8 @@ public class EventTests
 		string path = null;
 		if (prefs.Length > 0)
 		{
-			// A returning player's profile, written as PlayerPrefs keeps it ("key TAB i TAB value").
-			object[] all = new object[] { "firstStartup", 1, "finishedTutorial", 1, "IsLowEnd", 0, "cash", 15000, "timec", 90000, "car0unlocked", 1 }.Concat(prefs).ToArray();
-			path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid() + ".prefs");
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			File.WriteAllLines(path, Enumerable.Range(0, all.Length / 2).Select(i => all[2 * i] + "\ti\t" + all[2 * i + 1]));
+			// A returning player's profile.
+			path = TestGame.Prefs(null, new object[] { "firstStartup", 1, "finishedTutorial", 1, "IsLowEnd", 0, "cash", 15000, "timec", 90000, "car0unlocked", 1 }.Concat(prefs).ToArray());
 		}
 		TestGame.Start(flavour, path);
 		foreach (string key in new[] { "Return", "LeftShift", "Fire1" }) Host.SetKey(key, false);
@@ -108,7 +105,7 @@ public class EventTests
 	[Fact]
 	public void E1_TheCycleWaitsAnnouncesWarmsUpRunsRanksPaysAndWaitsAgain_ReturnSkipsARace()
 	{
-		ToLevel();
+		ToLevel("desktop", "lifeTimeWins", 24);
 		Assert.Equal(GameEventState.Waiting, Events.eventState);
 		Assert.Equal("EventText: EVENT_NOEVENT. EVENT_NEXTEVENTIN", Label("EventText"));
 		Announce(GameEventType.Race, 1);
@@ -140,7 +137,8 @@ public class EventTests
 		Assert.Equal(cash, P.GetCash());
 		TestGame.Run("seconds 9.5");
 		Assert.Equal(cash + 1000, P.GetCash());
-		Assert.Equal(1, P.lifeTimeWins);
+		Assert.Equal(25, P.lifeTimeWins);
+		Assert.True(Achievements.GotAchievement(Achievement.WIN_25_EVENTS));
 		Assert.Equal(1f, Props["totalwins"]);
 		TestGame.Run("seconds 1");
 		Assert.Equal(GameEventState.Waiting, Events.eventState);

@@ -21,15 +21,8 @@ public class GarageTests
 
 	static void StartReturning(string flavour, int cash, params object[] prefs)
 	{
-		// The prefs file is written as PlayerPrefs keeps it ("key TAB i|f TAB value"), before the run starts.
-		string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid() + ".prefs");
 		object[] profile = { "firstStartup", 1, "finishedTutorial", 1, "IsLowEnd", 0, "cash", cash, "timec", cash * 6, "car0unlocked", 1, "selectedCar", 0 };
-		Dictionary<string, object> values = new Dictionary<string, object>();
-		object[] all = profile.Concat(prefs).ToArray();
-		for (int i = 0; i < all.Length; i += 2) values[(string)all[i]] = all[i + 1];
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllLines(path, values.Select(kv => kv.Key + (kv.Value is float ? "\tf\t" + ((float)kv.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture) : "\ti\t" + kv.Value)));
-		TestGame.Start(flavour, path);
+		TestGame.Start(flavour, TestGame.Prefs(null, profile.Concat(prefs).ToArray()));
 		// The splash streams the menu in (longer on the web).
 		for (int i = 0; i < 1000 && Application.loadedLevel != 1; i++) Host.Frame();
 		TestGame.Run("frames 10");
@@ -84,6 +77,10 @@ public class GarageTests
 		Assert.Contains("Status: GARAGE_UNLOCKSHADY", Screen());
 		Assert.False(GarageGUI.SP.socialMediaInfo.activeInHierarchy);
 		Assert.Empty(Host.Exceptions);
+		// The first car shown is marked as well: in the tutorial, the first car, not yet bought.
+		ToGarage("desktop", 15000, "car0unlocked", 0, "finishedTutorial", 0);
+		Assert.Contains("CarName: 1. 00", Screen());
+		Assert.Contains("NewText: NEW", Screen());
 
 		// Tanks: the tank garage shows each tank's stats out of 10 and its kills and deaths.
 		ToGarage("tank", 30000, "tank1kills", 6, "tank1deaths", 4);
@@ -184,14 +181,16 @@ public class GarageTests
 		Assert.Equal(3, Application.loadedLevel);
 		Assert.Equal(2, PlayerPrefs.GetInt("selectedCar"));
 		Assert.Equal(2, PlayerManager.SP.selectedCar);
-		// From the menu: a car not yet owned cannot be chosen; back returns with car 2 still chosen.
+		// From the menu: a car not yet owned cannot be chosen; painting it saves, yet back returns with car 2 still chosen and saved.
 		ToGarage("desktop", 20000, "car2unlocked", 1, "selectedCar", 2);
 		Press("OnPress_NextCar");
 		TestGame.Run("send Garage OnPress_SelectCar", "seconds 1");
 		Assert.Equal(2, Application.loadedLevel);
+		Press("OnPress_Color1");
 		TestGame.Run("send Garage OnPress_BackToMain", "seconds 1");
 		Assert.Equal(1, Application.loadedLevel);
 		Assert.Equal(2, PlayerManager.SP.selectedCar);
+		Assert.Equal(2, PlayerPrefs.GetInt("selectedCar"));
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -35,14 +35,7 @@ public class LevelTests
 
 	static void ToMenu(string flavour, object[] prefs)
 	{
-		// Written as PlayerPrefs keeps them ("key TAB i|f|s TAB value") before the run starts.
-		string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid() + ".prefs");
-		object[] all = new object[] { "firstStartup", 1, "finishedTutorial", 1, "IsLowEnd", 0, "car0unlocked", 1, "selectedCar", 0 }.Concat(prefs).ToArray();
-		Dictionary<string, object> values = new Dictionary<string, object>();
-		for (int i = 0; i < all.Length; i += 2) values[(string)all[i]] = all[i + 1];
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllLines(path, values.Select(kv => kv.Key + (kv.Value is float ? "\tf\t" + ((float)kv.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture) : "\ti\t" + kv.Value)));
-		TestGame.Start(flavour, path);
+		TestGame.Start(flavour, TestGame.Prefs(null, new object[] { "firstStartup", 1, "finishedTutorial", 1, "IsLowEnd", 0, "car0unlocked", 1, "selectedCar", 0 }.Concat(prefs).ToArray()));
 		// Keys a run before left held stay held across Host.Reset.
 		foreach (string key in new[] { "LeftShift", "Space", "Escape", "Return" }) Host.SetKey(key, false);
 		Until(() => Application.loadedLevel == 1, 20);
@@ -217,9 +210,17 @@ public class LevelTests
 		Assert.Contains(FlurryAndroid.events, e => e.StartsWith("logEvent game.level.finished"));
 		// The progress step, then the completion.
 		Until(() => Screen().Contains("FeedbackText: LEVEL_COMPLETED"), 10);
+		// Leaving through the pause menu's garage and back, then the next level, keeps the progress (L8).
+		TestGame.Run("send GameManager OnPress_OpenGarage", "seconds 1.5", "send Garage OnPress_BackToMain", "seconds 2");
+		Assert.Equal(3, Application.loadedLevel);
+		Assert.True(GameGUI.SP.nextLevelButton.gameObject.activeSelf);
 		TestGame.Run("send GameManager OnPress_OpenNextLevel", "seconds 1");
 		Assert.Equal(4, Application.loadedLevel);
 		Assert.Equal(1, PlayerPrefs.GetInt("PlayedLevel1"));
+		TestGame.Run("send GameManager OnPress_QuitGame", "seconds 2");
+		Assert.Equal(1, Application.loadedLevel);
+		Assert.True(LevelManager.SP.CanPlayLevel(1));
+		Assert.True(PlayerPrefs.GetInt("totalScoreInLevel0") >= 50000);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -404,8 +405,7 @@ public class LevelTests
 		Assert.True(Car.transform.forward.x > 0.3f);
 		Assert.True(Phys.input.boostInput);
 		// A touch beside the buttons does nothing; lifting the fingers lets go.
-		Host.SetTouches(new Touch { position = new Vector2(640, 360) });
-		Host.RunSeconds(1);
+		TestGame.Run("touch 640,360", "seconds 1");
 		Assert.Equal(0f, MobileInput.SP.forward);
 		Assert.Equal(0f, MobileInput.SP.side);
 		Assert.False(MobileInput.SP.useBoost);
@@ -443,11 +443,13 @@ public class LevelTests
 		Stunts.TriggerGap("Again", 9000);
 		Host.Frame();
 		Assert.Equal(4f, Stunts.trickMultiplier, 3);
+		Assert.False(Achievements.GotAchievement(Achievement.MAX_COMBO_MULTIPLIER));
 		Host.RunSeconds(2.5f);
 		Stunts.TriggerGap("Test", 3000);
 		int multiplier, score = PaidSequence(out multiplier);
 		Assert.Equal(6000, score);
 		Assert.Equal(5, multiplier);
+		Assert.True(Achievements.GotAchievement(Achievement.MAX_COMBO_MULTIPLIER));
 		Assert.Equal(15000 + 30000 / 50, PlayerManager.SP.GetCash());
 		// One second after the sequence ends, the multiplier loses 0.15 a second.
 		Host.RunSeconds(1);
@@ -525,12 +527,13 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void AFK_AKeyPressKeepsThePlayerOnlineButThreeMinutesAloneInARoomGoOffline()
+	public void AFK_ATouchKeepsThePlayerOnlineButThreeMinutesAloneInARoomGoOffline()
 	{
-		Play();
+		Play("android");
 		InRoom();
 		Host.RunSeconds(120);
-		TestGame.Run("key Space down", "frames 1", "key Space up");
+		// A finger on the gas button, as play's touch command holds it, is input as a key is.
+		TestGame.Run("touch 1138,110", "frames 1", "touch");
 		Host.RunSeconds(80);
 		Assert.False(PhotonNetwork.offlineMode);
 		Assert.DoesNotContain("GoLocal", Host.Log);

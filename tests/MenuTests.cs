@@ -23,15 +23,8 @@ public class MenuTests
 	/// <summary>Starts the game (a returning player: tutorial done, seen today), sets the prefs as a saved profile would hold them, and runs to the menu.</summary>
 	static string Menu(string flavour = "desktop", string prefs = null, bool returning = true, params object[] keys)
 	{
-		prefs = TestGame.Start(flavour, prefs);
 		if (returning) keys = new object[] { "firstStartup", 1, "finishedTutorial", 1, "lastDay", Today() }.Concat(keys).ToArray();
-		for (int i = 0; i < keys.Length; i += 2)
-		{
-			string k = (string)keys[i];
-			if (keys[i + 1] is int) PlayerPrefs.SetInt(k, (int)keys[i + 1]);
-			else if (keys[i + 1] is float) PlayerPrefs.SetFloat(k, (float)keys[i + 1]);
-			else PlayerPrefs.SetString(k, (string)keys[i + 1]);
-		}
+		prefs = TestGame.Start(flavour, TestGame.Prefs(prefs, keys));
 		for (int i = 0; i < 300 && Application.loadedLevel != 1; i++) Host.Frame();
 		Host.RunSeconds(0.3f);
 		Assert.Equal(1, Application.loadedLevel);
@@ -237,7 +230,7 @@ public class MenuTests
 	[Fact]
 	public void M10_LeaderboardsAchievementsCreditsAndFreeCredits()
 	{
-		Menu();
+		Menu("desktop", null, true, "achievementWIN_25_EVENTS", 1);
 		TestGame.Run("send MainMenu OnPress_OpenLeaderboards", "frames 2");
 		Assert.Equal(PopUpState.Leaderboards, MainMenu.SP.popUpState);
 		LeaderboardsGUIItem row = MainMenuGUI.SP.leaderboardsWorldAnchor.GetComponentInChildren<LeaderboardsGUIItem>();
@@ -248,7 +241,9 @@ public class MenuTests
 		Assert.Equal("MAINMENU_LEADERBOARDS_FRIENDS", Text("LeaderboardsTitle"));
 		TestGame.Run("send MainMenu OnPress_CloseLeaderboards", "send MainMenu OnPress_OpenAchievements", "frames 1");
 		Assert.Equal(Achievements.SP.GetTotalAchievements(), MainMenuGUI.SP.achievementsAnchor.childCount);
-		Assert.Equal("MAINMENU_ACHIEVEMENTS 0/" + Achievements.SP.GetTotalAchievements(), Text("AchievementsTitle"));
+		Assert.Equal("MAINMENU_ACHIEVEMENTS 1/" + Achievements.SP.GetTotalAchievements(), Text("AchievementsTitle"));
+		Assert.Contains("title: MAX_COMBO_MULTIPLIER_TITLE", Commands.ScreenText());
+		Assert.Contains("desc: WIN_25_EVENTS_EARNED", Commands.ScreenText());
 		TestGame.Run("send MainMenu OnPress_CloseAchievements", "send MainMenu OnPress_OpenCredits", "frames 1");
 		Assert.True(Shown("CreditsText"));
 		TestGame.Run("send MainMenu OnPress_CloseCredits", "send MainMenu OnPress_OpenFreeCredits", "frames 1");

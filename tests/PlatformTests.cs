@@ -23,15 +23,6 @@ public class PlatformTests : IDisposable
 
 	// ------------------------------------------------------------ helpers
 
-	/// <summary>A returning player's prefs file: key, value pairs (int, float or string).</summary>
-	static string Prefs(params object[] kv)
-	{
-		string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid() + ".prefs");
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllLines(path, Enumerable.Range(0, kv.Length / 2).Select(i => kv[2 * i] + "\t" + (kv[2 * i + 1] is int ? "i" : kv[2 * i + 1] is float ? "f" : "s") + "\t" + kv[2 * i + 1]));
-		return path;
-	}
-
 	/// <summary>The folder PreHash.Check reads, as its own code names it (the first string it loads).</summary>
 	static string CheckedFolder()
 	{
@@ -63,7 +54,7 @@ public class PlatformTests : IDisposable
 	{
 		Environment.CurrentDirectory = Install(changed);
 		SteamLocalClient client = null;
-		TestGame.Start("steam", prefs ?? Prefs(), () => client = SteamAPI.StartLocalClientForTests());
+		TestGame.Start("steam", prefs ?? TestGame.Prefs(null), () => client = SteamAPI.StartLocalClientForTests());
 		return client;
 	}
 
@@ -97,7 +88,7 @@ public class PlatformTests : IDisposable
 	public void P2_SteamBehindItsCheck_LeaderboardLobbiesFriendJoinAchievementTicket()
 	{
 		object[] cars = Enumerable.Range(0, 20).SelectMany(i => new object[] { "car" + i + "unlocked", 1 }).ToArray();
-		SteamLocalClient steam = StartSteam(Prefs(cars));
+		SteamLocalClient steam = StartSteam(TestGame.Prefs(null, cars));
 		Host.RunSeconds(2);
 		Assert.Equal(1, Application.loadedLevel);
 		MINEVELSteamworks sw = MINEVELSteamworks.SP;
@@ -146,7 +137,7 @@ public class PlatformTests : IDisposable
 	[Fact]
 	public void P3_InterstitialAfterItsTime_ChartboostSetUpAndMoreGames_SoundMutedAroundTheAd()
 	{
-		TestGame.Start("android", Prefs("finishedTutorial", 1, "lastChartBoost", Ticks(6)));
+		TestGame.Start("android", TestGame.Prefs(null, "finishedTutorial", 1, "lastChartBoost", Ticks(6)));
 		Chartboost.adsAvailable = true;
 		Host.RunSeconds(4); // the menu, six minutes after the last ad
 		Assert.Equal(new[] { "init YOUR_CHARTBOOST_APP_ID YOUR_CHARTBOOST_IOS_APP_ID", "cacheMoreApps more", "showInterstitial default" }, Chartboost.requests);
@@ -177,7 +168,7 @@ public class PlatformTests : IDisposable
 	[Fact]
 	public void P4_RewardedVideoNeverAvailableHere_ATestsVideoPaysItsCash()
 	{
-		TestGame.Start("android", Prefs("finishedTutorial", 1));
+		TestGame.Start("android", TestGame.Prefs(null, "finishedTutorial", 1));
 		Host.RunSeconds(4);
 		Assert.Equal("Configure version:1.0,store:google YOUR_ADCOLONY_APP_ID YOUR_ADCOLONY_ZONE_ID", AdColony.requests.Single());
 		Assert.False(MINEVELAdcolony.SP.HaveVideo());
@@ -204,7 +195,7 @@ public class PlatformTests : IDisposable
 	[Fact]
 	public void P5_AnalyticsEventsReachTheStandInsWithTheirValues()
 	{
-		TestGame.Start("android", Prefs("finishedTutorial", 1, "firstStartup", 1, "selectedCar", 0, "car0unlocked", 1,
+		TestGame.Start("android", TestGame.Prefs(null, "finishedTutorial", 1, "firstStartup", 1, "selectedCar", 0, "car0unlocked", 1,
 			"eventsWonInLevel0", 1, "totalScoreInLevel0", 50000));
 		Host.RunSeconds(4);
 		TestGame.Run("send MainMenu OnPress_Garage", "seconds 2", "send Garage OnPress_NextCar", "send Garage OnPress_Unlock",
@@ -236,7 +227,7 @@ public class PlatformTests : IDisposable
 		for (int i = 0; i < 3; i++) // three maxed cars: player level 4, car 5's level
 			profile = profile.Concat(new object[] { "car" + i + "unlocked", 1, "car" + i + "topspeedcounter", 1e7f, "car" + i + "accelCounter", 1e7f,
 				"car" + i + "handlingCounter", 1e7f, "car" + i + "boostCounter", 1e7f }).ToArray();
-		TestGame.Start("web", Prefs(profile));
+		TestGame.Start("web", TestGame.Prefs(null, profile));
 		Host.RunSeconds(4);
 		Assert.Equal(1, Application.loadedLevel);
 		Assert.True(GameObject.Find("MobileBranding").activeInHierarchy);
@@ -277,7 +268,7 @@ public class PlatformTests : IDisposable
 	[Fact]
 	public void InterstitialCap_FirstCallOnlyStartsTheClock_TutorialBlocks_WebAsksForAGameBreak()
 	{
-		TestGame.Start("android", Prefs("finishedTutorial", 1));
+		TestGame.Start("android", TestGame.Prefs(null, "finishedTutorial", 1));
 		Host.RunSeconds(4); // the menu's call was the first: it only stored the time
 		Assert.DoesNotContain("showInterstitial default", Chartboost.requests);
 		Assert.True(Logged("No CB because first time"));
@@ -287,12 +278,12 @@ public class PlatformTests : IDisposable
 		Assert.True(M2HSPIL.SP.CheckShowInterstitialAd(5));
 		Assert.InRange(long.Parse(Ticks(0)) - long.Parse(PlayerPrefs.GetString("lastChartBoost")), 0, 2); // the clock restarts
 
-		TestGame.Start("android", Prefs("lastChartBoost", Ticks(11))); // a new player, in the tutorial
+		TestGame.Start("android", TestGame.Prefs(null, "lastChartBoost", Ticks(11))); // a new player, in the tutorial
 		Host.RunSeconds(4);
 		Assert.True(Logged("No CB because tutorial didnt start"));
 		Assert.DoesNotContain("showInterstitial default", Chartboost.requests);
 
-		TestGame.Start("web", Prefs("finishedTutorial", 1, "lastChartBoost", Ticks(11)));
+		TestGame.Start("web", TestGame.Prefs(null, "finishedTutorial", 1, "lastChartBoost", Ticks(11)));
 		Host.RunSeconds(4);
 		Assert.Equal(new[] { "GameBreak" }, SpilGamesAPI.requests);
 		Assert.Empty(Chartboost.requests.Where(r => r.StartsWith("show")));

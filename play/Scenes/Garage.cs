@@ -9,14 +9,12 @@ public static partial class SceneTable
 	static void TankGarage() { GarageScene(); }
 
 	/// <summary>
-	/// The garage: the profile, the Garage object the buttons send to (OnPress_NextCar/PrevCar/Unlock/MaxCar/
+	/// The garage: the Garage object the buttons send to (OnPress_NextCar/PrevCar/Unlock/MaxCar/
 	/// Color1/Color2/Camo/SelectCar/BackToMain/Shop/ShareFacebook/ShareTwitter), the car spawn point, GarageGUI
 	/// with its labels, buttons and faders, the shop window and the popups.
 	/// </summary>
 	static void GarageScene()
 	{
-		Profile();
-		Levels();
 		Add<Achievements>(Obj("Achievements"));
 
 		// The turntable: its floor, the spawn point on it and the camera looking at it.
@@ -24,14 +22,15 @@ public static partial class SceneTable
 		GameObject cam = Obj("Main Camera", null, new Vector3(0f, 2f, -6f));
 		cam.tag = "MainCamera";
 		Add<Camera>(cam);
-		GameObject garageGo = Obj("Garage");
-		Add<AudioSource>(garageGo);
-		Add<Garage>(garageGo, g => g.carSpawnPoint = Obj("CarSpawnPoint", null, new Vector3(0f, 0.5f, 0f)).transform);
 
 		GameObject ui = Obj("UI Root");
 		GameObject tutorial = Obj("TutorialGUI", ui);
 		Add<TutorialGUI>(tutorial, t => { t.tutorialPanel = Obj("TutorialPanel", tutorial); t.tutorialLabel = Label(t.tutorialPanel, "TutorialText"); });
 		GameObject guiGo = Obj("GarageGUI", ui);
+		// Created after GarageGUI, whose Start lists the new cars before Garage.Start shows the first one.
+		GameObject garageGo = Obj("Garage");
+		Add<AudioSource>(garageGo);
+		Add<Garage>(garageGo, g => g.carSpawnPoint = Obj("CarSpawnPoint", null, new Vector3(0f, 0.5f, 0f)).transform);
 		// The GUI camera (F11 toggles it on desktop).
 		Add<Camera>(Obj("GUICamera", guiGo));
 		Add<GarageGUI>(guiGo, g =>

@@ -72,10 +72,9 @@ public static partial class SceneTable
 		SetStuntRoot();
 	}
 
-	/// <summary>What every level scene holds: profile, HUD, event HUD, menus, managers, camera, death zone; returns the geometry root.</summary>
+	/// <summary>What every level scene holds: HUD, event HUD, menus, managers, camera, death zone; returns the geometry root.</summary>
 	static GameObject LevelCommon()
 	{
-		Profile();
 		Add<Achievements>(Obj("Achievements"));
 		Add<AudioManager>(Obj("AudioManager"));
 		GameObject effects = Obj("EffectsManager");
@@ -98,7 +97,6 @@ public static partial class SceneTable
 		GameObject tutorial = Obj("TutorialGUI", ui);
 		GameObject tutorialPanel = Obj("TutorialPanel", tutorial);
 		Add<TutorialGUI>(tutorial, t => { t.tutorialPanel = tutorialPanel; t.tutorialLabel = Label(tutorialPanel, "TutorialLabel"); });
-		Levels();
 
 		GameObject cam = Obj("Main Camera", null, new Vector3(500f, 6f, 85f));
 		cam.tag = "MainCamera";

@@ -5,10 +5,10 @@ public static partial class SceneTable
 	/// <summary>Gaps per level (levels 0-3), the LevelManager's inspector list.</summary>
 	public static readonly int[] GapsPerLevel = { 10, 10, 10, 10 };
 
-	/// <summary>LevelManager with its inspector list of gaps per level.</summary>
-	public static LevelManager Levels()
+	/// <summary>LevelManager with its inspector list of gaps per level; like the profile it saves with, it lives in scene 0 and is kept across loads.</summary>
+	public static LevelManager Levels(GameObject parent)
 	{
-		return Add<LevelManager>(Obj("LevelManager"), l => l.totalGapsPerLevel = (int[])GapsPerLevel.Clone());
+		return Add<LevelManager>(Obj("LevelManager", parent), l => l.totalGapsPerLevel = (int[])GapsPerLevel.Clone());
 	}
 
 	/// <summary>
@@ -20,8 +20,6 @@ public static partial class SceneTable
 	/// </summary>
 	static void MainMenu()
 	{
-		Profile();
-		Levels();
 		Add<Achievements>(Obj("Achievements"));
 		Add<MINEVELLeaderBoards>(Obj("LeaderBoards"), b => b.numberOfItems = 10);
 		Add<Tutorial>(Obj("Tutorial"));

@@ -24,6 +24,7 @@ public static partial class SceneTable
 		GameObject page = Obj("WebCommunication");
 		Add<WebCommunication>(page);
 		Profile(page);
+		Levels(page);
 		Add<AudioManager>(Obj("AudioManager", page));
 	}
 }

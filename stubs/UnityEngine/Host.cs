@@ -675,7 +675,12 @@ namespace UnityEngine
 		/// <summary>Holds or releases a key (a KeyCode name) or an Input Manager button (any other name).</summary>
 		public static void SetKey(string name, bool down) { Input.Set(name, down); }
 		public static void SetAxis(string name, float value) { Input.axes[name] = value; }
-		public static void SetTouches(params Touch[] touches) { Input.touchList = touches; }
+		/// <summary>Holds these touches (none: lifts every finger); as in Unity, a held touch is also mouse button 0.</summary>
+		public static void SetTouches(params Touch[] touches)
+		{
+			Input.touchList = touches;
+			Input.Set("Mouse0", touches.Length > 0);
+		}
 
 		/// <summary>Sends a message as an NGUI button or the page would, to the GameObject of that name.</summary>
 		public static bool Send(string objectName, string method, string arg)
