@@ -418,6 +418,11 @@ public class EventTests
 		Assert.Equal(1, PlayerPrefs.GetInt("LoseShady3"));
 		TestGame.Run("send GUIUtils PopupOKPressed", "seconds 1");
 		Assert.NotNull(ShadyDealer.SP);
+		// Outside a race no finish gate is live: driving through the second one wins nothing.
+		Vector3 gate = ShadyDealerStart.SP.nextCheckpoint[1].transform.position;
+		Until(() => Vector3.Distance(Car.transform.position, gate) < 4f, 3000, () => Toward(gate));
+		TestGame.Run("seconds 1");
+		Assert.False(P.cars[25].canBePurchased);
 
 		// Back to the dealer, and this time the win is bought (the store's answer is the test's own call).
 		StoreBilling.PayNext(13);
@@ -438,7 +443,7 @@ public class EventTests
 		Assert.StartsWith("FeedbackText: CAR_UNLOCKED", Label("FeedbackText"));
 		TestGame.Run("frames 2");
 		Assert.Null(GameObject.Find("ShadyDealerStart"));
-		Assert.Empty(Host.Exceptions.Where(e => !e.Contains("GetName")));
+		Assert.Empty(Host.Exceptions);
 	}
 
 	[Fact]

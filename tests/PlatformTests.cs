@@ -141,6 +141,7 @@ public class PlatformTests : IDisposable
 		Chartboost.adsAvailable = true;
 		Host.RunSeconds(4); // the menu, six minutes after the last ad
 		Assert.Equal(new[] { "init YOUR_CHARTBOOST_APP_ID YOUR_CHARTBOOST_IOS_APP_ID", "cacheMoreApps more", "showInterstitial default" }, Chartboost.requests);
+		Assert.True(Logged("Chartboost: showInterstitial default (shown)"));
 		Assert.Equal(0f, AudioListener.volume);
 		Assert.True(Chartboost.CloseInterstitial());
 		Assert.Equal(1f, AudioListener.volume);
@@ -217,6 +218,8 @@ public class PlatformTests : IDisposable
 			FlurryAndroid.events.Skip(1).Where(e => !e.Contains("tutorial") && !e.Contains("quality")));
 		Assert.Contains("LogEvent game.boughtcar carID 1 0", GoogleAnalyticsV3.events);
 		Assert.Contains("LogScreen Level1", GoogleAnalyticsV3.events);
+		// The run prints each call, as a player's run shows it.
+		Assert.True(Logged("Adjust: trackEvent game_boughtcar carID=1") && Logged("Flurry: logEvent game.boughtcar carID=1") && Logged("Google Analytics: LogScreen Level1"));
 		Assert.Empty(Host.Exceptions);
 	}
 

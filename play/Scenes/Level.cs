@@ -41,7 +41,9 @@ public static partial class SceneTable
 
 		GameObject dealer = Obj("ShadyDealer", root, new Vector3(650f, 0f, 150f));
 		Obj("path", dealer).AddComponent<MeshRenderer>();
-		ShadyDealerEnd[] ends = { DealerEnd(dealer, new Vector3(-20f, 1f, 750f)), DealerEnd(dealer, new Vector3(20f, 1f, 750f)) };
+		// ShadyDealerStart switches only the first finish gate on for a race and off outside one: the other lies under it.
+		ShadyDealerEnd firstEnd = DealerEnd(dealer, new Vector3(-20f, 1f, 750f));
+		ShadyDealerEnd[] ends = { firstEnd, DealerEnd(firstEnd.gameObject, new Vector3(40f, 0f, 0f)) };
 		GameObject start = Box("ShadyDealerStart", dealer, new Vector3(0f, 1.5f, 0f), new Vector3(6f, 5f, 8f), true);
 		Add<MeshRenderer>(Obj("Plane", start));
 		Add<ShadyDealerStart>(start, s => s.nextCheckpoint = ends);

@@ -1,6 +1,7 @@
-// Stand-in for the Adjust Unity SDK (Adjust.trackEvent): it records the events tracked.
+// Stand-in for the Adjust Unity SDK (Adjust.trackEvent): it records and prints the events tracked.
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 public static class Adjust
 {
@@ -9,6 +10,8 @@ public static class Adjust
 
 	public static void trackEvent(string eventToken, Dictionary<string, string> parameters)
 	{
-		events.Add("trackEvent " + eventToken + (parameters == null ? "" : " " + string.Join(",", parameters.Select(kv => kv.Key + "=" + kv.Value))));
+		string line = "trackEvent " + eventToken + (parameters == null ? "" : " " + string.Join(",", parameters.Select(kv => kv.Key + "=" + kv.Value)));
+		events.Add(line);
+		Debug.Log("Adjust: " + line);
 	}
 }

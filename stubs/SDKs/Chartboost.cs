@@ -1,4 +1,4 @@
-// Stand-in for the Chartboost Unity plugin (interstitials, more apps): no ad is ever ready unless a test says so.
+// Stand-in for the Chartboost Unity plugin (interstitials, more apps): it records and prints each request; no ad is ever ready unless a test says so.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,28 +17,30 @@ public static class Chartboost
 
 	static string interstitialShown, moreAppsShown; // locations on screen; null when none
 
-	public static void init(string appId, string appSignature, string iosAppId, string iosAppSignature, bool flag)
+	static void Record(string request, bool shown = false)
 	{
-		requests.Add("init " + appId + " " + iosAppId);
+		requests.Add(request);
+		Debug.Log("Chartboost: " + request + (shown ? " (shown)" : ""));
 	}
 
-	public static void cacheInterstitial(string location) { requests.Add("cacheInterstitial " + location); }
-	public static void cacheMoreApps(string location) { requests.Add("cacheMoreApps " + location); }
+	public static void init(string appId, string appSignature, string iosAppId, string iosAppSignature, bool flag)
+	{
+		Record("init " + appId + " " + iosAppId);
+	}
+
+	public static void cacheInterstitial(string location) { Record("cacheInterstitial " + location); }
+	public static void cacheMoreApps(string location) { Record("cacheMoreApps " + location); }
 
 	public static void showInterstitial(string location)
 	{
-		requests.Add("showInterstitial " + location);
-		if (!adsAvailable) return;
-		interstitialShown = location;
-		Debug.Log("Chartboost: interstitial shown (" + location + ")");
+		Record("showInterstitial " + location, adsAvailable);
+		if (adsAvailable) interstitialShown = location;
 	}
 
 	public static void showMoreApps(string location)
 	{
-		requests.Add("showMoreApps " + location);
-		if (!adsAvailable) return;
-		moreAppsShown = location;
-		Debug.Log("Chartboost: more apps shown (" + location + ")");
+		Record("showMoreApps " + location, adsAvailable);
+		if (adsAvailable) moreAppsShown = location;
 	}
 
 	/// <summary>Test-only: the player closes the interstitial on screen (didFinishInterstitialEvent). False when none is shown.</summary>

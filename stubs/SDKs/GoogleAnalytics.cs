@@ -1,4 +1,4 @@
-// Stand-in for the Google Analytics plugins (GoogleAnalyticsV3, and the older Google.analytics): they record the hits.
+// Stand-in for the Google Analytics plugins (GoogleAnalyticsV3, and the older Google.analytics): they record and print the hits.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,14 +13,20 @@ public class GoogleAnalyticsV3 : MonoBehaviour
 
 	public static GoogleAnalyticsV3 getInstance() { return instance; }
 
-	public void StartSession() { events.Add("StartSession"); }
+	static void Record(string line)
+	{
+		events.Add(line);
+		Debug.Log("Google Analytics: " + line);
+	}
+
+	public void StartSession() { Record("StartSession"); }
 
 	public void LogEvent(string category, string action, string label, long value)
 	{
-		events.Add("LogEvent " + category + " " + action + " " + label + " " + value);
+		Record("LogEvent " + category + " " + action + " " + label + " " + value);
 	}
 
-	public void LogScreen(string title) { events.Add("LogScreen " + title); }
+	public void LogScreen(string title) { Record("LogScreen " + title); }
 }
 
 namespace Google
@@ -32,7 +38,9 @@ namespace Google
 
 		public static void logEvent(string page, string category, string action, string label, int value)
 		{
-			events.Add("logEvent " + page + " " + category + " " + action + " " + label + " " + value);
+			string line = "logEvent " + page + " " + category + " " + action + " " + label + " " + value;
+			events.Add(line);
+			Debug.Log("Google Analytics: " + line);
 		}
 	}
 }
