@@ -1,18 +1,17 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps this object at its target's position (plus offset), as if it were parented to it, but
+/// Keeps this object at its target's position, as if it were parented to it, but
 /// without taking the target's rotation: EventManager turns its arrow indicator itself.
 /// </summary>
 public class ParentObjectTo : MonoBehaviour
 {
 	[HideInInspector] public Transform targetParent; //Set at runtime by EventManager
-	public Vector3 offset;
 
 	void LateUpdate()
 	{
 		// A destroyed target is null here; EventManager hands over the new car.
 		if (targetParent != null)
-			transform.position = targetParent.position + offset;
+			transform.position = targetParent.position;
 	}
 }

@@ -1,25 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// A vehicle's sounds on its own AudioSource: the looping engine (its clip, on the prefab), whose
-/// pitch follows the speed, plus the horn and the suspension thump. Silent while sound effects are
-/// off.
+/// A vehicle's sounds on its own AudioSource: the horn and the suspension thump. Silent while sound
+/// effects are off.
 /// </summary>
 public class VehicleSound : MonoBehaviour
 {
 	public AudioClip hornSound;
 	public AudioClip suspensionSound;
-	public float idlePitch = 0.6f;
-	public float topPitch = 2f;
-	public float topSpeed = 60; //Speed at which the engine reaches topPitch
 
 	float lastSuspensionSound = -1;
-
-	void Update()
-	{
-		audio.mute = !PlayerManager.SP.enableSFX;
-		audio.pitch = Mathf.Lerp(idlePitch, topPitch, rigidbody.velocity.magnitude / topSpeed);
-	}
 
 	/// <summary>
 	/// The touch screen's horn button (MobileGUI); counts towards the lifetime horn stat.
