@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
 /// Collect: coins rain down around the local player; yellow, blue and red coins are worth 1, 2
@@ -8,138 +7,138 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 /// </summary>
 public class Event_Collect : BaseEvent
 {
-	private List<GameObject> coins = new List<GameObject>();
-	private int maxCoins = 20;
-	private float spawnInterval = 0.5f;
-	private float nextSpawnTime;
-	private float minSpawnDistance = 15;
-	private float maxSpawnDistance = 75;
-	private float spawnHeight = 40;
+    private List<GameObject> coins = new List<GameObject>();
+    private int maxCoins = 20;
+    private float spawnInterval = 0.5f;
+    private float nextSpawnTime;
+    private float minSpawnDistance = 15;
+    private float maxSpawnDistance = 75;
+    private float spawnHeight = 40;
 
-	public override void EventStart()
-	{
-		EventGUI.SP.SetScoreTabText(Language.Get("SCORETAB_COINS", "Game"));
+    public override void EventStart()
+    {
+        EventGUI.SP.SetScoreTabText(Language.Get("SCORETAB_COINS", "Game"));
 
-		timeLeft = 120;
-		SetupSingleplayer(30, 5, Language.Get("EVENT_LOST_SINGLEPLAYER", "Game"));
-	}
+        timeLeft = 120;
+        SetupSingleplayer(30, 5, Language.Get("EVENT_LOST_SINGLEPLAYER", "Game"));
+    }
 
-	public override void EventFixedUpdate()
-	{
-		for (int i = coins.Count - 1; i >= 0; i--)
-		{
-			if (coins[i] == null)
-				coins.RemoveAt(i);
-		}
+    public override void EventFixedUpdate()
+    {
+        for (int i = coins.Count - 1; i >= 0; i--)
+        {
+            if (coins[i] == null)
+                coins.RemoveAt(i);
+        }
 
-		if (Time.time >= nextSpawnTime && coins.Count < maxCoins)
-		{
-			nextSpawnTime = Time.time + spawnInterval;
-			SpawnCoin();
-		}
-	}
+        if (Time.time >= nextSpawnTime && coins.Count < maxCoins)
+        {
+            nextSpawnTime = Time.time + spawnInterval;
+            SpawnCoin();
+        }
+    }
 
-	void SpawnCoin()
-	{
-		GameObject player = GameManager.SP.GetPlayer();
-		if (player == null)
-			return;
+    void SpawnCoin()
+    {
+        GameObject player = GameManager.SP.GetPlayer();
+        if (player == null)
+            return;
 
-		float angle = Random.Range(0f, 2 * Mathf.PI);
-		float distance = Random.Range(minSpawnDistance, maxSpawnDistance);
-		Vector3 position = player.transform.position + new Vector3(Mathf.Sin(angle) * distance, spawnHeight, Mathf.Cos(angle) * distance);
+        float angle = Random.Range(0f, 2 * Mathf.PI);
+        float distance = Random.Range(minSpawnDistance, maxSpawnDistance);
+        Vector3 position = player.transform.position + new Vector3(Mathf.Sin(angle) * distance, spawnHeight, Mathf.Cos(angle) * distance);
 
-		GameObject coin = (GameObject)Instantiate(Resources.Load("Coin"), position, Quaternion.identity);
-		coin.GetComponent<Coin>().SetCoinType(CoinType.Random);
-		coins.Add(coin);
-	}
+        GameObject coin = (GameObject)Instantiate(Resources.Load("Coin"), position, Quaternion.identity);
+        coin.GetComponent<Coin>().SetCoinType(CoinType.Random);
+        coins.Add(coin);
+    }
 
-	public override void EventUpdate()
-	{
-		if (IsSingleplayer())
-		{
-			EventGUI.SP.SetEventText(Language.Get("EVENTINFO_COLLECT_SP1", "Game") + " " + singlePlayerGoal +
-			                         "  " + Language.Get("EVENTINFO_COLLECT_SP2", "Game") + " " + Language.Get("TIME_LEFT", "Game") + ": ",
-			                         (int)timeLeft);
-		}
-		else
-		{
-			EventGUI.SP.SetEventText(Language.Get("EVENTINFO_COLLECT", "Game") + " " + Language.Get("TIME_LEFT", "Game") + ": ", (int)timeLeft);
-		}
-	}
+    public override void EventUpdate()
+    {
+        if (IsSingleplayer())
+        {
+            EventGUI.SP.SetEventText(Language.Get("EVENTINFO_COLLECT_SP1", "Game") + " " + singlePlayerGoal +
+                                     "  " + Language.Get("EVENTINFO_COLLECT_SP2", "Game") + " " + Language.Get("TIME_LEFT", "Game") + ": ",
+                                     (int)timeLeft);
+        }
+        else
+        {
+            EventGUI.SP.SetEventText(Language.Get("EVENTINFO_COLLECT", "Game") + " " + Language.Get("TIME_LEFT", "Game") + ": ", (int)timeLeft);
+        }
+    }
 
-	/// <summary>
-	/// Called by a coin the local player drove into.
-	/// </summary>
-	public void GrabCoin(CoinType type)
-	{
-		if (!enabled)
-		{
-			return;
-		}
+    /// <summary>
+    /// Called by a coin the local player drove into.
+    /// </summary>
+    public void GrabCoin(CoinType type)
+    {
+        if (!enabled)
+        {
+            return;
+        }
 
-		if (type == CoinType.Red)
-			currentScore += 5;
-		else if (type == CoinType.Blue)
-			currentScore += 2;
-		else
-			currentScore += 1;
-	}
+        if (type == CoinType.Red)
+            currentScore += 5;
+        else if (type == CoinType.Blue)
+            currentScore += 2;
+        else
+            currentScore += 1;
+    }
 
-	public override void EventEnd(PhotonPlayer winner)
-	{
-		if (!enabled)
-		{
-			return;
-		}
-		enabled = false;
+    public override void EventEnd(PhotonPlayer winner)
+    {
+        if (!enabled)
+        {
+            return;
+        }
+        enabled = false;
 
-		RemoveCoins();
-		EndWithFinalScore();
-	}
+        RemoveCoins();
+        EndWithFinalScore();
+    }
 
-	void OnDestroy()
-	{
-		RemoveCoins();
-	}
+    void OnDestroy()
+    {
+        RemoveCoins();
+    }
 
-	void RemoveCoins()
-	{
-		foreach (GameObject coin in coins)
-		{
-			if (coin != null)
-				Destroy(coin);
-		}
-		coins.Clear();
-	}
+    void RemoveCoins()
+    {
+        foreach (GameObject coin in coins)
+        {
+            if (coin != null)
+                Destroy(coin);
+        }
+        coins.Clear();
+    }
 
-	/// <summary>
-	/// The arrow points at the nearest coin.
-	/// </summary>
-	public override Vector3 GetIndicatorTarget()
-	{
-		GameObject player = GameManager.SP.GetPlayer();
-		if (!enabled || player == null)
-			return Vector3.zero;
+    /// <summary>
+    /// The arrow points at the nearest coin.
+    /// </summary>
+    public override Vector3 GetIndicatorTarget()
+    {
+        GameObject player = GameManager.SP.GetPlayer();
+        if (!enabled || player == null)
+            return Vector3.zero;
 
-		Vector3 target = Vector3.zero;
-		float nearest = float.MaxValue;
-		foreach (GameObject coin in coins)
-		{
-			if (coin == null)
-				continue;
-			float distance = Vector3.Distance(player.transform.position, coin.transform.position);
-			if (distance < nearest)
-			{
-				nearest = distance;
-				target = coin.transform.position;
-			}
-		}
-		return target;
-	}
+        Vector3 target = Vector3.zero;
+        float nearest = float.MaxValue;
+        foreach (GameObject coin in coins)
+        {
+            if (coin == null)
+                continue;
+            float distance = Vector3.Distance(player.transform.position, coin.transform.position);
+            if (distance < nearest)
+            {
+                nearest = distance;
+                target = coin.transform.position;
+            }
+        }
+        return target;
+    }
 
-	public override int GetPlayerReward()
-	{
-		return (int)currentScore * 50;
-	}
+    public override int GetPlayerReward()
+    {
+        return (int)currentScore * 50;
+    }
 }

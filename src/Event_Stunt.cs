@@ -1,5 +1,4 @@
 using UnityEngine;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>
 /// Stunt: the stunt points the local player scores during the event (VehicleStunting's realtime
@@ -7,67 +6,63 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 /// </summary>
 public class Event_Stunt : BaseEvent
 {
-	private VehicleStunting playerStunting;
-	private int startScore;
+    private VehicleStunting playerStunting;
+    private int startScore;
 
-	public override void EventStart()
-	{
-		EventGUI.SP.SetScoreTabText(Language.Get("SCORETAB_STUNT", "Game"));
+    public override void EventStart()
+    {
+        EventGUI.SP.SetScoreTabText(Language.Get("SCORETAB_STUNT", "Game"));
 
-		timeLeft = 120;
-		playerStunting = GameManager.SP.GetPlayer().GetComponent<VehicleStunting>();
-		startScore = playerStunting.GetRealtimeScore();
-		SetupSingleplayer(5000, 1000, Language.Get("EVENT_LOST_SINGLEPLAYER", "Game"));
-	}
+        timeLeft = 120;
+        playerStunting = GameManager.SP.GetPlayer().GetComponent<VehicleStunting>();
+        startScore = playerStunting.GetRealtimeScore();
+        SetupSingleplayer(5000, 1000, Language.Get("EVENT_LOST_SINGLEPLAYER", "Game"));
+    }
 
-	public override void EventFixedUpdate()
-	{
-	}
+    public override void EventUpdate()
+    {
+        UpdateScore();
 
-	public override void EventUpdate()
-	{
-		UpdateScore();
+        if (IsSingleplayer())
+        {
+            EventGUI.SP.SetEventText(Language.Get("EVENTINFO_STUNT_SP1", "Game") + " " + singlePlayerGoal.ToString("N0") +
+                                     "  " + Language.Get("EVENTINFO_STUNT_SP2", "Game") + " " + Language.Get("TIME_LEFT", "Game") + ": ",
+                                     (int)timeLeft);
+        }
+        else
+        {
+            EventGUI.SP.SetEventText(Language.Get("EVENTINFO_STUNT", "Game") + " " + Language.Get("TIME_LEFT", "Game") + ": ", (int)timeLeft);
+        }
+    }
 
-		if (IsSingleplayer())
-		{
-			EventGUI.SP.SetEventText(Language.Get("EVENTINFO_STUNT_SP1", "Game") + " " + singlePlayerGoal.ToString("N0") +
-			                         "  " + Language.Get("EVENTINFO_STUNT_SP2", "Game") + " " + Language.Get("TIME_LEFT", "Game") + ": ",
-			                         (int)timeLeft);
-		}
-		else
-		{
-			EventGUI.SP.SetEventText(Language.Get("EVENTINFO_STUNT", "Game") + " " + Language.Get("TIME_LEFT", "Game") + ": ", (int)timeLeft);
-		}
-	}
+    /// <summary>
+    /// The realtime score includes the sequence still running, at its current multiplier.
+    /// </summary>
+    void UpdateScore()
+    {
+        if (playerStunting != null)
+        {
+            currentScore = Mathf.Max(0, playerStunting.GetRealtimeScore() - startScore);
+        }
+    }
 
-	/// <summary>
-	/// The realtime score includes the sequence still running, at its current multiplier.
-	/// </summary>
-	void UpdateScore()
-	{
-		if (playerStunting != null)
-		{
-			currentScore = Mathf.Max(0, playerStunting.GetRealtimeScore() - startScore);
-		}
-	}
+    public override void EventEnd(PhotonPlayer winner)
+    {
+        if (!enabled)
+        {
+            return;
+        }
+        enabled = false;
 
-	public override void EventEnd(PhotonPlayer winner)
-	{
-		if (!enabled)
-		{
-			return;
-		}
-		enabled = false;
+        UpdateScore();
+        EndWithFinalScore();
+    }
 
-		UpdateScore();
-		EndWithFinalScore();
-	}
-
-	/// <summary>
-	/// Each full 5000 points earns 1000.
-	/// </summary>
-	public override int GetPlayerReward()
-	{
-		return (int)currentScore / 5000 * 1000;
-	}
+    /// <summary>
+    /// Each full 5000 points earns 1000.
+    /// </summary>
+    public override int GetPlayerReward()
+    {
+        return (int)currentScore / 5000 * 1000;
+    }
 }
