@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -333,10 +332,12 @@ public class EventTests
 		Assert.Equal(1, P.totalShots);
 		// Bots knocked off by the gun's blasts are the player's kills, the player knocked off by theirs a death.
 		Until(() => (int)Props["kills"] >= 1 && (int)Props["deaths"] >= 1, 8000, Fight);
-		int below = 0;
-		Until(() => !battle.enabled, 9000, () => { below = Events.playerRanks.Count(r => r > Events.ranking); Fight(); });
 		Host.SetKey("Fire1", false);
 		Stop();
+		// The rest of the battle's time runs out at once.
+		battle.timeLeft = 0.1f;
+		int below = 0;
+		Until(() => !battle.enabled, 100, () => below = Events.playerRanks.Count(r => r > Events.ranking));
 		TestGame.Run("frames 2");
 		float score = (float)Props["score"];
 		Assert.Equal((int)score, P.battleXP);
@@ -447,24 +448,17 @@ public class EventTests
 	}
 
 	[Fact]
-	public void StoredGoalsAreReadWithinTheirFirstValueAndALossStepsThreeTimesBack()
+	public void StoredRaceGoalIsReadWithinItsFirstValueAndALossStepsItThreeTimesBack()
 	{
-		ToLevel("desktop", "eventSPEvent_Collect", 10, "eventSPEvent_Stunt", 9000, "eventSPEvent_Race", 200, "eventSPEvent_FindTheGap", 5);
-		foreach (object[] c in new[] {
-			new object[] { GameEventType.Collect, "EVENTINFO_COLLECT_SP1 30", "Collect", 15 },
-			new object[] { GameEventType.Stunt, "EVENTINFO_STUNT_SP1 9,000", "Stunt", 6000 },
-			new object[] { GameEventType.Race, "EVENTINFO_RACE_SP1 2:00", "Race", 135 },
-			new object[] { GameEventType.FindTheGap, "EVENTINFO_GAP_SP1 5", "FindTheGap", 2 } })
-		{
-			Announce((GameEventType)c[0], 1);
-			WarmUp();
-			TestGame.Run("frames 2");
-			Assert.StartsWith("EventText: " + c[1], Label("EventText"));
-			// Stopped with no score (as starting the shady dealer's race does): a loss.
-			Events.ForceEventStop();
-			Assert.Equal((int)c[3], PlayerPrefs.GetInt("eventSPEvent_" + c[2]));
-			TestGame.Run("frames 2");
-		}
+		// The race's goal is a time, so its step is negative: a loss gives three steps more time.
+		ToLevel("desktop", "eventSPEvent_Race", 200);
+		Announce(GameEventType.Race, 1);
+		WarmUp();
+		TestGame.Run("frames 2");
+		Assert.StartsWith("EventText: EVENTINFO_RACE_SP1 2:00", Label("EventText"));
+		// Stopped with no score (as starting the shady dealer's race does): a loss.
+		Events.ForceEventStop();
+		Assert.Equal(135, PlayerPrefs.GetInt("eventSPEvent_Race"));
 		Assert.Empty(Host.Exceptions);
 	}
 

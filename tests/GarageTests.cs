@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -125,23 +124,24 @@ public class GarageTests
 	[Fact]
 	public void G3_MaxUpgradingTakesEveryStatToTheTopAndOneTooDearOpensTheShop()
 	{
-		ToGarage("desktop", 20000, "car1unlocked", 1, "car2unlocked", 1);
+		ToGarage("desktop", 18000, "car1unlocked", 1, "car2unlocked", 1);
 		Press("OnPress_MaxCar");
-		Assert.Equal(11000, P.GetCash());
+		Assert.Equal(9000, P.GetCash());
 		foreach (string stat in new[] { "CarLevel", "TopSpeed", "Acceleration", "Nitro", "Handling" })
 			Assert.Contains(stat + ": LVL_SHORT 10", Screen());
 		Assert.False(GarageGUI.SP.maxCarButton.activeSelf);
 		Assert.Equal(GameUtils.GetXPForMaxLevel(), PlayerPrefs.GetFloat("car0topspeedcounter"));
 		Assert.Equal("lvlMaxSound", LastSound());
+		// The second takes the exact cash left.
 		Press("OnPress_NextCar");
 		Press("OnPress_MaxCar");
-		Assert.Equal(2000, P.GetCash());
+		Assert.Equal(0, P.GetCash());
 		Assert.Equal(1f, GameUtils.GetCarLevel());
 		// The third costs 9000 too.
 		Press("OnPress_NextCar");
 		Assert.Contains("MaxCost: $9,000", Screen());
 		Press("OnPress_MaxCar");
-		Assert.Equal(2000, P.GetCash());
+		Assert.Equal(0, P.GetCash());
 		Assert.Equal(0f, P.cars[2].topSpeedCounter);
 		Assert.True(ShopGUI.SP.isVisible);
 		Assert.Empty(Host.Exceptions);
@@ -166,6 +166,10 @@ public class GarageTests
 		Assert.Equal(P.allColors[3], body.GetColor("_SecondColor"));
 		Assert.Same(P.allCamo[0], body.GetTexture("_ColorMap"));
 		Assert.Equal(new[] { 0, 3, 0 }, new[] { PlayerPrefs.GetInt("color1"), PlayerPrefs.GetInt("color2"), PlayerPrefs.GetInt("camo") });
+		// A car takes its paint the same way.
+		ToGarage("desktop", 30000, "color2", 7);
+		Press("OnPress_Color2");
+		Assert.Equal(P.allColors[0], Materials(Shown("vehicle_00")).First(m => m.shader.name == "Custom/Tank").GetColor("_SecondColor"));
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -216,18 +220,6 @@ public class GarageTests
 	}
 
 	// ------------------------------------------------------------------ the rules
-
-	[Fact]
-	public void MaxUpgradePriceFollowsTheCarLevelAndExactCashPays()
-	{
-		// Every stat at level 2 (500 XP): car level 0.2, so 5000 * 2 * 0.8 = 8000.
-		ToGarage("desktop", 8000, "car0topspeedcounter", 500f, "car0accelCounter", 500f, "car0handlingCounter", 500f, "car0boostCounter", 500f);
-		Assert.Contains("MaxCost: $8,000", Screen());
-		Assert.Contains("TopSpeed: LVL_SHORT 2", Screen());
-		Press("OnPress_MaxCar");
-		Assert.Equal(0, P.GetCash());
-		Assert.Equal(1f, GameUtils.GetCarLevel());
-	}
 
 	[Fact]
 	public void TanksCostTheirFixedPriceAndOneTooDearOpensTheShop()
@@ -286,18 +278,6 @@ public class GarageTests
 		Press("OnPress_NextCar", 2);
 		Assert.Contains("Status: GARAGE_PLATFORMLOCK", Screen());
 		Assert.True(GarageGUI.SP.mobileBadges.activeSelf);
-	}
-
-	[Fact]
-	public void PaintInTheCarGarageRecoloursTheCarAndWraps()
-	{
-		ToGarage("desktop", 30000, "color2", 7, "camo", 3);
-		Press("OnPress_Color2");
-		Press("OnPress_Camo");
-		Assert.Equal(new[] { 0, 0 }, new[] { P.color2, P.camo });
-		Material body = Materials(Shown("vehicle_00")).First(m => m.shader.name == "Custom/Tank");
-		Assert.Equal(P.allColors[0], body.GetColor("_SecondColor"));
-		Assert.Same(P.allCamo[0], body.GetTexture("_ColorMap"));
 	}
 
 	[Fact]

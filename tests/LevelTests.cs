@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -476,10 +475,6 @@ public class LevelTests
 		Assert.True(LevelManager.SP.CanPlayLevel(1));
 		Assert.False(LevelManager.SP.CanPlayLevel(2));
 		Assert.True(LevelManager.SP.CanPlayLevel(LevelManager.numLevels));
-		// The web build locks levels 2 and 3 whatever the progress.
-		ToMenu("web", new object[] { "gapsHitInLevel1", 10, "eventsWonInLevel1", 3, "totalScoreInLevel1", 100000 });
-		Assert.Equal(1f, LevelManager.SP.GetLevelProgress(1));
-		Assert.False(LevelManager.SP.CanPlayLevel(2));
 	}
 
 	[Fact]

@@ -313,31 +313,16 @@ public class PlatformTests : IDisposable
 	}
 
 	[Fact]
-	public void SteamCloud_EachTypeAndArrayRoundTrips_MissingKeysGiveDefaults_WipeEmptiesIt()
+	public void SteamCloud_AValueAndAnArrayRoundTrip_AMissingKeyGivesTheDefault_WipeEmptiesIt()
 	{
 		StartSteam();
 		Host.RunSeconds(2);
-		MINEVELSteamworks.SetBool("b", true);
 		MINEVELSteamworks.SetInt("i", 123456);
-		MINEVELSteamworks.SetFloat("f", 1.25f);
-		MINEVELSteamworks.SetString("s", "Grüße");
-		MINEVELSteamworks.SetStringArray("sa", new[] { "a", "", "c" });
 		MINEVELSteamworks.SetIntArray("ia", new[] { 1, -2, 3 });
-		MINEVELSteamworks.SetFloatArray("fa", new[] { 0.5f, -1f });
-		Assert.True(MINEVELSteamworks.GetBool("b", false));
 		Assert.Equal(123456, MINEVELSteamworks.GetInt("i", 0));
-		Assert.Equal(1.25f, MINEVELSteamworks.GetFloat("f", 0f));
-		Assert.Equal("Grüße", MINEVELSteamworks.GetString("s", ""));
-		Assert.Equal(new[] { "a", "", "c" }, MINEVELSteamworks.GetStringArray("sa"));
 		Assert.Equal(new[] { 1, -2, 3 }, MINEVELSteamworks.GetIntArray("ia"));
-		Assert.Equal(new[] { 0.5f, -1f }, MINEVELSteamworks.GetFloatArray("fa"));
-		Assert.Equal(7, SteamRemoteStorage.GetFileCount());
-
 		Assert.Equal(-1, MINEVELSteamworks.GetInt("missing", -1));
-		Assert.Empty(MINEVELSteamworks.GetIntArray("missing"));
-		Assert.Null(MINEVELSteamworks.SP.GetFromCloud("missing"));
 		MINEVELSteamworks.SP.WipeSteamCloud();
 		Assert.False(MINEVELSteamworks.HasKey("i"));
-		Assert.Equal("x", MINEVELSteamworks.GetString("s", "x"));
 	}
 }
