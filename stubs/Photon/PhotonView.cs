@@ -62,7 +62,6 @@ public class PhotonView : Photon.MonoBehaviour
 	}
 
 	public static PhotonView Get(Component component) { return component.GetComponent<PhotonView>(); }
-	public static PhotonView Get(GameObject gameObj) { return gameObj.GetComponent<PhotonView>(); }
 
 	public override string ToString()
 	{

@@ -7,15 +7,11 @@ public static class StoreBilling
 	/// <summary>The store's answer to a purchase request.</summary>
 	public delegate void Answer(int pack, bool paid);
 
-	/// <summary>What the game asked, one line a request: "Purchase" and the pack.</summary>
-	public static readonly List<string> requests = new List<string>();
-
 	static readonly List<int> paidNext = new List<int>(); // packs a test has paid for ahead of the request
 
 	/// <summary>Asks the store for a pack; the answer comes at once: "not paid", unless a test paid for it (PayNext).</summary>
 	public static void Purchase(int pack, Answer answer)
 	{
-		requests.Add("Purchase " + pack);
 		bool paid = paidNext.Remove(pack);
 		Debug.Log("StoreBilling: pack " + pack + (paid ? " paid" : " not paid"));
 		if (answer != null) answer(pack, paid);

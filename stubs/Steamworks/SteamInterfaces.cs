@@ -26,7 +26,7 @@ namespace Steamworks
 	{
 		public static string GetPersonaName() { return SteamAPI.Client.personaName; }
 
-		public static void ActivateGameOverlay(string pchDialog) { SteamAPI.Client.OverlaysOpened.Add(pchDialog); }
+		public static void ActivateGameOverlay(string pchDialog) { }
 
 		/// <summary>There are no friends here: no one is seen playing.</summary>
 		public static bool GetFriendGamePlayed(CSteamID steamIDFriend, out FriendGameInfo_t pFriendGameInfo)

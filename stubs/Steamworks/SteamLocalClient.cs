@@ -38,9 +38,6 @@ namespace Steamworks
 		ulong lastCall;
 		readonly List<KeyValuePair<int, Action>> answers = new List<KeyValuePair<int, Action>>();
 
-		/// <summary>The overlay dialogs asked for (ActivateGameOverlay); no overlay is drawn.</summary>
-		public readonly List<string> OverlaysOpened = new List<string>();
-
 		internal SteamLocalClient() { }
 
 		/// <summary>

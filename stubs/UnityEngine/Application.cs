@@ -45,12 +45,6 @@ namespace UnityEngine
 			ExternalCalls.Add(script);
 			Host.Print("ExternalEval: " + script);
 		}
-		public static void ExternalCall(string functionName, params object[] args)
-		{
-			ExternalCalls.Add(functionName);
-			Host.Print("ExternalCall: " + functionName);
-		}
-		public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 1); }
 		public static void CaptureScreenshot(string filename, int superSize) { Host.Print("CaptureScreenshot: " + filename + " (nothing is drawn here)"); }
 		/// <summary>Quits at the end of the frame.</summary>
 		public static void Quit() { Host.RequestQuit(); }
@@ -72,16 +66,11 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Host.Print(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Host.Print("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Host.Print("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception e) { Host.LogException(e); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 	}
@@ -118,6 +107,5 @@ namespace UnityEngine
 	{
 		static int level = 3;
 		public static int GetQualityLevel() { return level; }
-		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 	}
 }

@@ -579,10 +579,6 @@ namespace UnityEngine
 		{
 			invokes.RemoveAll(e => e.owner == owner && (method == null || e.method == method));
 		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Any(e => e.owner == owner && e.method == method);
-		}
 
 		static void RunInvokes()
 		{

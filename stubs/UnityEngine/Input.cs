@@ -21,15 +21,9 @@ namespace UnityEngine
 		JoystickButton18, JoystickButton19
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
-		public TouchPhase phase;
-		public int tapCount;
 	}
 
 	public static class Input
@@ -69,6 +63,5 @@ namespace UnityEngine
 		public static bool anyKey { get { return held.Count > 0; } }
 		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
 		public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
 	}
 }

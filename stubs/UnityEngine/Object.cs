@@ -117,7 +117,6 @@ namespace UnityEngine
 			}
 		}
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -184,19 +183,11 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) { Host.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { Host.SendMessage(this, methodName, null, false, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Host.SendMessage(this, methodName, value, true, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			foreach (Transform t in trans.Subtree().ToList()) if (t.gameObject.activeInHierarchy) Host.SendMessage(t.gameObject, methodName, value, true, options);
-		}
 
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
 		public static GameObject Find(string name)
 		{
@@ -232,27 +223,17 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go == null ? null : go.transform; } }
 		public override string name { get { return go == null ? "" : go.name; } set { if (go != null) go.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
 		public Collider collider { get { return go.collider; } }
 		public Renderer renderer { get { return go.renderer; } }
 		public AudioSource audio { get { return go.audio; } }
-		public Camera camera { get { return go.camera; } }
-		public Light light { get { return go.light; } }
-		public ParticleSystem particleSystem { get { return go.particleSystem; } }
-		public ParticleEmitter particleEmitter { get { return go.particleEmitter; } }
 
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
 		public Component GetComponent(string type) { return go.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
 		public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
 		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
 		public Component[] GetComponentsInChildren(Type type) { return go.GetComponentsInChildren(type); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return go.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
 
@@ -260,7 +241,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { go.BroadcastMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -301,9 +281,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Host.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
-		public bool IsInvoking(string methodName) { return Host.IsInvoking(this, methodName); }
 	}
 
 	public class YieldInstruction { }

@@ -68,7 +68,6 @@ namespace UnityEngine
 		}
 		public Vector3 worldCenterOfMass { get { return transform.position + transform.rotation * centerOfMass; } }
 
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (mode == ForceMode.Acceleration || mode == ForceMode.VelocityChange) force *= mass;
@@ -76,7 +75,6 @@ namespace UnityEngine
 			else impulse += force;
 			sleeping = false;
 		}
-		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForceAtPosition(force, position, ForceMode.Force); }
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
 		{
 			AddForce(force, mode);
@@ -104,7 +102,6 @@ namespace UnityEngine
 			AddForceAtPosition(dir * explosionForce * (explosionRadius > 0f ? 1f - dist / explosionRadius : 1f), at, mode);
 		}
 		public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; sleeping = true; }
-		public void WakeUp() { sleeping = false; }
 
 		internal bool Dynamic { get { return !isKinematic && !destroyed && go.activeInHierarchy; } }
 		internal bool Awake { get { return Dynamic && !sleeping; } }
@@ -246,8 +243,7 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		internal override void Shape(out Vector3 c, out Vector3 s) { c = center; s = Vector3.one * (2f * radius); }
 	}
-	/// <summary>Mesh and terrain collide as a box (center, size) that the scene sets.</summary>
-	public class MeshCollider : BoxCollider { }
+	/// <summary>Terrain collides as a box (center, size) that the scene sets.</summary>
 	public class TerrainCollider : BoxCollider { }
 
 	public class HingeJoint : Component { }
@@ -322,7 +318,6 @@ namespace UnityEngine
 			return Cast(origin, direction, out hitInfo, distance, layerMask, null, false);
 		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
 
 		internal static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask, Transform ignore, bool skipTriggers)

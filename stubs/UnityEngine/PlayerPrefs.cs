@@ -74,7 +74,6 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteAll() { Values.Clear(); }
 	}
 }

@@ -62,14 +62,12 @@ namespace UnityEngine
 			for (int i = 0; i < shared.Length; i++) if (shared[i] != null) shared[i] = new Material(shared[i]);
 		}
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 	public class MeshRenderer : Renderer { }
 
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float depth;
 		public static Camera main
 		{
 			get
@@ -82,7 +80,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera current { get { return main; } }
 		/// <summary>A plain perspective projection onto the fixed-size screen (z = distance in front).</summary>
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
@@ -94,10 +91,8 @@ namespace UnityEngine
 		}
 	}
 
-	public enum LightType { Spot, Directional, Point }
 	public class Light : Behaviour
 	{
-		public LightType type = LightType.Point;
 		public Color color = Color.white;
 		public float range = 10f;
 	}
@@ -113,21 +108,16 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public bool loop;
 		public bool playOnAwake = true;
-		public bool mute;
 		public bool isPlaying { get; private set; }
 		/// <summary>Every clip this source played, for the host to read.</summary>
 		public readonly List<string> played = new List<string>();
 		public void Play() { isPlaying = true; played.Add(clip == null ? "" : clip.name); }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 		public void PlayOneShot(AudioClip c) { played.Add(c == null ? "" : c.name); }
-		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
 	}
 	public class AudioListener : Behaviour
 	{
 		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public class ParticleEmitter : Component
@@ -135,8 +125,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public bool emit = true;
 		public float minEmission = 50f, maxEmission = 50f;
-		public void Emit() { }
-		public void Emit(int count) { }
 	}
 	public class ParticleSystem : Component
 	{
@@ -146,9 +134,7 @@ namespace UnityEngine
 		public bool isPlaying { get { return playing; } }
 		public bool isStopped { get { return !playing; } }
 		public void Play() { playing = true; }
-		public void Play(bool withChildren) { playing = true; }
 		public void Stop() { playing = false; }
-		public void Stop(bool withChildren) { playing = false; }
 		public void Clear() { }
 		public void Emit(int count) { }
 	}
@@ -159,7 +145,6 @@ namespace UnityEngine
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawRay(Vector3 from, Vector3 direction) { }
-		public static void DrawRay(Ray r) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
