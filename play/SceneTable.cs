@@ -101,6 +101,15 @@ public static partial class SceneTable
 		});
 	}
 
+	/// <summary>Gaps per level (levels 0-3), the LevelManager's inspector list.</summary>
+	public static readonly int[] GapsPerLevel = { 10, 10, 10, 10 };
+
+	/// <summary>LevelManager with its inspector list of gaps per level; like the profile it saves with, it lives in scene 0 and is kept across loads.</summary>
+	public static LevelManager Levels(GameObject parent)
+	{
+		return Add<LevelManager>(Obj("LevelManager", parent), l => l.totalGapsPerLevel = (int[])GapsPerLevel.Clone());
+	}
+
 	/// <summary>GUIUtils with its popup: title, text, and the OK / Yes / No buttons (each a label in a button object).</summary>
 	public static GUIUtils Popups(GameObject ui)
 	{

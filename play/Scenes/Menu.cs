@@ -2,15 +2,6 @@ using UnityEngine;
 
 public static partial class SceneTable
 {
-	/// <summary>Gaps per level (levels 0-3), the LevelManager's inspector list.</summary>
-	public static readonly int[] GapsPerLevel = { 10, 10, 10, 10 };
-
-	/// <summary>LevelManager with its inspector list of gaps per level; like the profile it saves with, it lives in scene 0 and is kept across loads.</summary>
-	public static LevelManager Levels(GameObject parent)
-	{
-		return Add<LevelManager>(Obj("LevelManager", parent), l => l.totalGapsPerLevel = (int[])GapsPerLevel.Clone());
-	}
-
 	/// <summary>
 	/// Scene 1: the main menu. The buttons send to the MainMenu object (OnPress_Play, OnPress_PlayLevel, OnPress_Garage,
 	/// OnPress_PrevLevel/NextLevel, OnPress_BackToMain, OnPress_Shop, OnPress_OpenOptions, OnPress_Open/Close*,
