@@ -32,7 +32,6 @@ public class UIPopupList : MonoBehaviour
 
 	public string selection
 	{
-		get { return selected ?? ""; }
 		set
 		{
 			if (selected == value) return;

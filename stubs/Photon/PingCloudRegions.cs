@@ -2,7 +2,7 @@
 using System;
 using UnityEngine;
 
-public enum CloudServerRegion { EU, US, Asia, Japan, none }
+public enum CloudServerRegion { EU, US, Asia, Japan }
 
 /// <summary>
 /// The region to connect to. There are no servers to ping here, so the region is only what was chosen:

@@ -47,9 +47,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key.ToString()); }
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key.ToString()); }
-		public static bool GetKey(string name) { return GetKey(Key(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(Key(name)); }
-		static KeyCode Key(string name) { KeyCode k; return Enum.TryParse(name.Replace(" ", ""), true, out k) ? k : KeyCode.None; }
 
 		public static bool GetButton(string name) { return held.Contains(name); }
 		public static bool GetButtonDown(string name) { return pressed.Contains(name); }

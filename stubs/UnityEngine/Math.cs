@@ -214,7 +214,7 @@ namespace UnityEngine
 	public struct Matrix4x4
 	{
 		// Row-major 3x4 affine part is all the scripts need (gizmo matrices, local-to-world).
-		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
+		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m33;
 		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 }; } }
 		public static Matrix4x4 TRS(Vector3 p, Quaternion q, Vector3 s)
 		{
@@ -264,7 +264,6 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public const float Epsilon = float.Epsilon;
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int i) { return Math.Abs(i); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }

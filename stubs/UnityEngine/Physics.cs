@@ -4,14 +4,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+	public enum ForceMode { Force = 0, Acceleration = 5, VelocityChange = 2 }
 
 	public struct Ray
 	{
 		public Vector3 origin;
 		Vector3 dir;
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
-		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
+		public Vector3 direction { get { return dir; } }
 	}
 
 	public struct RaycastHit
@@ -255,7 +255,7 @@ namespace UnityEngine
 		[NonSerialized] Vector3 dest;
 		[NonSerialized] bool hasPath;
 		[NonSerialized] float currentSpeed;
-		public Vector3 destination { get { return dest; } set { SetDestination(value); } }
+		public Vector3 destination { get { return dest; } }
 		public bool SetDestination(Vector3 target) { dest = target; hasPath = true; return true; }
 
 		internal void Step(float dt)
@@ -317,7 +317,6 @@ namespace UnityEngine
 		{
 			return Cast(origin, direction, out hitInfo, distance, layerMask, null, false);
 		}
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
 
 		internal static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask, Transform ignore, bool skipTriggers)

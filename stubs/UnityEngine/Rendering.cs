@@ -16,7 +16,6 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		public Texture2D() { }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 	}
 
 	public class Material : Object
@@ -43,17 +42,15 @@ namespace UnityEngine
 		// Unity hands out an instance of the shared materials the first time `material(s)` is read.
 		Material[] shared = { new Material() };
 		bool instanced;
-		public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } set { shared = new[] { value }; } }
+		public Material sharedMaterial { get { return shared.Length > 0 ? shared[0] : null; } }
 		public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } set { shared = (Material[])value.Clone(); } }
 		public Material material
 		{
 			get { Instance(); return shared.Length > 0 ? shared[0] : null; }
-			set { shared = new[] { value }; instanced = true; }
 		}
 		public Material[] materials
 		{
 			get { Instance(); return (Material[])shared.Clone(); }
-			set { shared = (Material[])value.Clone(); instanced = true; }
 		}
 		void Instance()
 		{
@@ -108,11 +105,10 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public bool loop;
 		public bool playOnAwake = true;
-		public bool isPlaying { get; private set; }
 		/// <summary>Every clip this source played, for the host to read.</summary>
 		public readonly List<string> played = new List<string>();
-		public void Play() { isPlaying = true; played.Add(clip == null ? "" : clip.name); }
-		public void Stop() { isPlaying = false; }
+		public void Play() { played.Add(clip == null ? "" : clip.name); }
+		public void Stop() { }
 		public void PlayOneShot(AudioClip c) { played.Add(c == null ? "" : c.name); }
 	}
 	public class AudioListener : Behaviour
@@ -135,8 +131,6 @@ namespace UnityEngine
 		public bool isStopped { get { return !playing; } }
 		public void Play() { playing = true; }
 		public void Stop() { playing = false; }
-		public void Clear() { }
-		public void Emit(int count) { }
 	}
 
 	public static class Gizmos
