@@ -107,21 +107,7 @@ public class AIPlayer : MonoBehaviour
 		if (vehicles == null)
 			return null;
 
-		GameObject nearest = null;
-		float nearestDistance = float.MaxValue;
-		foreach (GameObject vehicle in vehicles)
-		{
-			if (vehicle == null || vehicle == gameObject || !vehicle.activeInHierarchy)
-				continue;
-
-			float distance = Vector3.Distance(transform.position, vehicle.transform.position);
-			if (distance < nearestDistance)
-			{
-				nearest = vehicle;
-				nearestDistance = distance;
-			}
-		}
-		return nearest;
+		return GameUtils.NearestObject(gameObject, vehicles);
 	}
 
 	/// <summary>

@@ -121,20 +121,8 @@ public class Event_Collect : BaseEvent
         if (!enabled || player == null)
             return Vector3.zero;
 
-        Vector3 target = Vector3.zero;
-        float nearest = float.MaxValue;
-        foreach (GameObject coin in coins)
-        {
-            if (coin == null)
-                continue;
-            float distance = Vector3.Distance(player.transform.position, coin.transform.position);
-            if (distance < nearest)
-            {
-                nearest = distance;
-                target = coin.transform.position;
-            }
-        }
-        return target;
+        GameObject coin = GameUtils.NearestObject(player, coins);
+        return coin == null ? Vector3.zero : coin.transform.position;
     }
 
     public override int GetPlayerReward()

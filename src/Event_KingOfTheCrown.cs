@@ -202,20 +202,8 @@ public class Event_KingOfTheCrown : BaseEvent
             return Vector3.zero;
         }
 
-        Vector3 target = Vector3.zero;
-        float nearest = float.MaxValue;
-        foreach (GameObject vehicle in vehicles)
-        {
-            if (vehicle == null || vehicle == car)
-                continue;
-            float distance = Vector3.Distance(car.transform.position, vehicle.transform.position);
-            if (distance < nearest)
-            {
-                nearest = distance;
-                target = vehicle.transform.position;
-            }
-        }
-        return target;
+        GameObject nearest = GameUtils.NearestObject(car, vehicles);
+        return nearest == null ? Vector3.zero : nearest.transform.position;
     }
 
     /// <summary>

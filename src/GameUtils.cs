@@ -317,4 +317,27 @@ public static class GameUtils
 		}
 		EtceteraAndroid.askForReview(3, 2, Language.Get("MAINMENU_REVIEW_TITLE", "MainMenu"), Language.Get("MAINMENU_REVIEW_TEXT", "MainMenu"), buildSettings.IsAmazon());
 	}
+
+	/// <summary>
+	/// The active object among candidates nearest to from, other than from itself; null when there is
+	/// none (bots, the event arrow).
+	/// </summary>
+	public static GameObject NearestObject(GameObject from, System.Collections.Generic.IEnumerable<GameObject> candidates)
+	{
+		GameObject nearest = null;
+		float nearestDistance = float.MaxValue;
+		foreach (GameObject candidate in candidates)
+		{
+			if (candidate == null || candidate == from || !candidate.activeInHierarchy)
+				continue;
+
+			float distance = Vector3.Distance(from.transform.position, candidate.transform.position);
+			if (distance < nearestDistance)
+			{
+				nearest = candidate;
+				nearestDistance = distance;
+			}
+		}
+		return nearest;
+	}
 }
