@@ -443,19 +443,21 @@ public class EventGUI : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Reuses the feedback label's scale tween and does not touch the special message widgets that
-	/// Awake deactivates.
+	/// Shows the special message widgets that Awake deactivates for the given time, then hides them again.
 	/// </summary>
 	IEnumerator SpecialMessageRoutine(float textShowTime) {
 		
-		feedbackText.transform.localScale = Vector3.zero;
+		specialMessageBackground.gameObject.SetActive(true);
+		specialMessageTopText.gameObject.SetActive(true);
+		specialMessageBotText.gameObject.SetActive(true);
 		
 		float fadeInTime = 0.25f;
 		
-		TweenScale.Begin(feedbackText.gameObject, fadeInTime, Vector3.one * 75f).method = UITweener.Method.EaseOut;
 		yield return new WaitForSeconds(fadeInTime + textShowTime);
 		
-		TweenScale.Begin(feedbackText.gameObject, fadeInTime, Vector3.one * 0.001f).method = UITweener.Method.EaseIn;
+		specialMessageBackground.gameObject.SetActive(false);
+		specialMessageTopText.gameObject.SetActive(false);
+		specialMessageBotText.gameObject.SetActive(false);
 	}
 	
 	[HideInInspector]

@@ -529,17 +529,12 @@ public class EventManager : Photon.MonoBehaviour
 	private float pickupSpawnRate = 50;
 	private int maxPickupCrates = 15;
 	private List<GameObject> pickups = new List<GameObject>();
+	private List<Vector3> pickupSpawns = new List<Vector3>(); // the same on every client, unlike list indices after a removal
 	
 	//Help for spawning pickups on players joining
 	private void MCSharePickups(PhotonPlayer pl)
 	{
-		List<Vector3> pos = new List<Vector3>();
-		foreach(GameObject go in pickups)
-		{
-			pos.Add(go.transform.position + new Vector3(0, 10, 0));
-		}
-	
-		photonView.RPC("NewPlayerGetPickups", pl, pos.ToArray());
+		photonView.RPC("NewPlayerGetPickups", pl, pickupSpawns.ToArray());
 	}
 	
 	[RPC]
@@ -557,6 +552,7 @@ SpawnPickup(po);
 		GameObject temp = Instantiate(Resources.Load("PickupCrate") as GameObject, position ,Quaternion.identity) as GameObject;
 		
 		pickups.Add(temp);
+		pickupSpawns.Add(position);
 	}
 	
 	public void CollectPickup(GameObject go)
@@ -567,9 +563,9 @@ SpawnPickup(po);
 
 
 				if (PhotonNetwork.connected)
-					photonView.RPC (	"RemovePickup", PhotonTargets.All, i);
+					photonView.RPC (	"RemovePickup", PhotonTargets.All, pickupSpawns [i]);
 				else
-					RemovePickup(i);
+					RemovePickup(pickupSpawns [i]);
 
 				return;
 			}
@@ -577,19 +573,21 @@ SpawnPickup(po);
 	}
 	
 	[RPC]
-	void RemovePickup(int id)
+	void RemovePickup(Vector3 spawn)
 	{
-	if (id < pickups.Count)
+	int id = pickupSpawns.IndexOf (spawn);
+	if (id >= 0)
 {
 			Destroy (pickups [id]);
 			pickups.RemoveAt (id);
+			pickupSpawns.RemoveAt (id);
 }
 	}
 	
 	private void RemoveAllPickups()
 	{
 		for (int i = pickups.Count-1; i >= 0; i--) {
-				RemovePickup (i);
+				RemovePickup (pickupSpawns [i]);
 		}
 	}
 

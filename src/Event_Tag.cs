@@ -137,18 +137,19 @@ public class Event_Tag : BaseEvent
             }
             EventGUI.SP.ShowFeedback(feedback, new Color(0.5f, 1, 0), 3);
             AudioManager.SP.PlaySound("tag");
-
-            int[] aSize = claimedObjects.ToArray();
-            if (PhotonNetwork.connected)
-            {
-                // Only claimed indices and the winning score are sent; receivers apply the same >=
-                // comparison against their own maxScore.
-                photonView.RPC("ObjectsClaimed", PhotonTargets.Others, comboScore, aSize);
-            }
         }
         else if (claimedProps>0)
         {
             EventGUI.SP.ShowFeedback(Language.Get("EVENT_TAG_SCORENEEDED") + " " + highestscore.ToString("N0") + " "+Language.Get("EVENT_TAG_SCORENEEDED_2"), new Color(0.95f, 0.1f, 0.1f), 4.5f);
+        }
+
+        // Props already owned but beaten again raise their bar too, so they are sent as well.
+        int[] aSize = claimedObjects.ToArray();
+        if (aSize.Length > 0 && PhotonNetwork.connected)
+        {
+            // Only claimed indices and the winning score are sent; receivers apply the same >=
+            // comparison against their own maxScore.
+            photonView.RPC("ObjectsClaimed", PhotonTargets.Others, comboScore, aSize);
         }
     }
 

@@ -86,6 +86,7 @@ public class Event_TankBattle : BaseEvent
     void ResetStats()
     {
         statsKillstreaks = 0;
+        statsSuicides = 0;
         statsMultikills = 0;
         statsStreakenders = 0;
         statsRevenges = 0;
@@ -138,6 +139,7 @@ public class Event_TankBattle : BaseEvent
         if (IsSingleplayer() && PhotonNetwork.playerList.Length > 1)
         {
             EventEnd(null);
+            return;
         }
 
         EventGUI.SP.SetEventText(Language.Get("TIME_LEFT")+": ", (int)timeLeft);

@@ -46,11 +46,10 @@ public class GapTrigger : MonoBehaviour {
 						if (lastTime > 0 && lastTime > Time.time - timeBetween) {
 							tempPoints = (int)(tempPoints * 0.25f);
 						}
-				
-						lastTime = Time.time;
 					
 						if (startingPoint) {
 							if (startingPoint.triggerList.Contains(collider.gameObject)) {
+								lastTime = Time.time;
 								collider.GetComponent<VehicleStunting>().TriggerGap(gapName, tempPoints);
 								LevelManager.SP.HitGap(this);
 							}	
@@ -59,6 +58,7 @@ public class GapTrigger : MonoBehaviour {
 							// Standalone gaps without a name or points only track entry and award
 							// nothing.
 							if (gapName != "" && gapPoints != 0) {
+								lastTime = Time.time;
 								collider.GetComponent<VehicleStunting>().TriggerGap(gapName, tempPoints);
 								LevelManager.SP.HitGap(this);
 							}
@@ -87,10 +87,10 @@ public class GapTrigger : MonoBehaviour {
 			}
 			
 			// At most one pending vehicle is handled per step, and the loop breaks right after
-			// removing it from the dictionary.
+			// removing it from the dictionary. It counts only if it was on the ground here within the last second.
 			foreach (var kv in aboutToTakeOff) {
 				if (!kv.Key.GetComponent<VehiclePhysics>().chassis.onGround) {
-					if (kv.Value < Time.time + 1) triggerList.Add(kv.Key);
+					if (kv.Value > Time.time - 1) triggerList.Add(kv.Key);
 					aboutToTakeOff.Remove(kv.Key);
 					break;
 				}

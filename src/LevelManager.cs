@@ -309,7 +309,7 @@ public class LevelManager : MonoBehaviour
                     // there.
                     if (GameUtils.IsWeb() && Application.loadedLevel >= 4)
                         return;
-                    EventGUI.SP.ShowFeedback(Language.Get("LEVEL_COMPLETED", "Game"), Color.white, 4f);
+                    EventGUI.SP.ShowFeedback(Language.Get("LEVEL_UNLOCKED", "Game"), Color.white, 4f);
                     GameGUI.SP.ShowNextLevelButton();
                 }
             }
@@ -461,9 +461,8 @@ public class LevelManager : MonoBehaviour
     
     public void AddStatHighestCombo(int score)
     {
-        // Overwrites rather than keeping the maximum, unlike AddScore.
         if(currentLevel != -1 && currentLevel < numLevels)
-            statsHighestCombo[currentLevel] = score;
+            statsHighestCombo[currentLevel] = Mathf.Max(statsHighestCombo[currentLevel], score);
     }
     
     public void AddStatCratePickup()

@@ -64,10 +64,10 @@ public class ShadyDealer : MonoBehaviour {
 		meshTrans.parent = graphicTransCopy;
 		meshTrans.localPosition = Vector3.zero;
 
-		//make trails non child!
-		foreach(Transform child in transform)
+		//make trails non child! (backwards, as each move shifts the children after it)
+		for(int i = transform.childCount - 1; i >= 0; --i)
 		{
-			child.parent = graphicTransCopy;
+			transform.GetChild(i).parent = graphicTransCopy;
 		}
 	}
 
@@ -114,6 +114,7 @@ public class ShadyDealer : MonoBehaviour {
             // When the player gains ground between frames, diffDif is positive and speed and
             // acceleration rise; when the rival pulls ahead they drop.
             float diffDif = lastDiff - diff;
+            lastDiff = diff;
             graphics.SetBoost(diffDif > 0);
 			agent.speed += 2f * diffDif * Time.deltaTime;
             agent.acceleration += 2f * diffDif * Time.deltaTime;

@@ -12,8 +12,8 @@ public class SimpleGapTrigger : MonoBehaviour
     {
 		if (collider.gameObject == GameManager.SP.GetPlayer())
         {
-			// Each gap scores at most once per 15 seconds.
-			if(lastHitTime > Time.time - timeBetween) { return; }
+			// Each gap scores at most once per 15 seconds; -1 means never hit.
+			if(lastHitTime >= 0 && lastHitTime > Time.time - timeBetween) { return; }
             // Triggers with no name or zero points never score.
             if (gapName != string.Empty && gapPoints != 0)
             {

@@ -271,12 +271,12 @@ public class VehicleGraphics : Photon.MonoBehaviour {
 			GameManager.SP.SendMessage("OnObjectHit", collision.transform, SendMessageOptions.DontRequireReceiver);
 			
 			// Closing speed along the contact normal, compared with this vehicle's own speed. The
-			// effect plays above 10 and above 1.2 times own speed.
+			// effect plays above 10 and above 1.2 times own speed; a vehicle hit plays it below, once a pair.
 			float frontalspeed = Vector3.Dot(collision.contacts[0].normal, collision.relativeVelocity);
 			//Direction compare 0..1
 			float directioncomparation = frontalspeed/ GetComponent<Rigidbody>().velocity.magnitude;
 			
-			if(frontalspeed > 10 && directioncomparation > 1.2f && GameUtils.AreWeInGame()){
+			if(frontalspeed > 10 && directioncomparation > 1.2f && GameUtils.AreWeInGame() && !collision.gameObject.GetComponent<VehiclePhysics>()){
 				EffectsManager.SP.SpawnEffect("VehicleCollision", collision.contacts[0].point + Vector3.up * 0.75f);
 				AudioManager.SP.PlaySound("car-colission-0"+Random.Range(1,4),null,false,Random.Range(0.4f,0.8f),true,Random.Range(0.9f,1.1f)).transform.position = collision.contacts[0].point;
 			}		 

@@ -402,8 +402,8 @@ public class VehiclePhysics : MonoBehaviour {
 		float minZ = 1000.0f;
 		float maxZ = -1000.0f;
 		foreach(Wheel wheel in wheels){
-			minZ = Mathf.Min(minZ, wheel.transform.position.z);
-			maxZ = Mathf.Max(maxZ, wheel.transform.position.z);
+			minZ = Mathf.Min(minZ, Vector3.Dot(wheel.transform.position - transform.position, transform.forward));
+			maxZ = Mathf.Max(maxZ, Vector3.Dot(wheel.transform.position - transform.position, transform.forward));
 		}
 		steering.wheelBase = maxZ - minZ;
 	}
@@ -534,7 +534,7 @@ public class VehiclePhysics : MonoBehaviour {
 					
 					//We should currently have a vector who's up is the normal and who's forward is somewhat towards the direction of velocity
 					Vector3 ideal = Vector3.Cross(stunting.predictedNormal, cross);
-					Quaternion idealLook = Quaternion.LookRotation(ideal);
+					Quaternion idealLook = Quaternion.LookRotation(ideal, stunting.predictedNormal);
 					transform.rotation = Quaternion.Slerp(transform.rotation, idealLook, stunting.correctionSpeed * mult * Time.fixedDeltaTime);
 				}
 			}

@@ -174,6 +174,7 @@ public class EventTests
 		Assert.Equal("ScoreboardScore: 2/3", Label("ScoreboardScore"));
 		Until(() => !Events.currentEvent.enabled, 3000, FollowArrow);
 		Stop();
+		Assert.Equal("specialMessageTopText: EVENT_RACE_FINISHED", Label("specialMessageTopText"));
 		// The finisher's score is the 3 gates and the seconds left; the board shows it as the lap time.
 		float score = (float)Props["score"];
 		string lap = GameUtils.MinSecFormat(Mathf.CeilToInt(180f - (score - 3f)));
@@ -391,6 +392,8 @@ public class EventTests
 		ToLevel("android", "car24unlocked", 1, "selectedCar", 24);
 		GameObject start = GameObject.Find("ShadyDealerStart");
 		Assert.NotNull(start);
+		// The rival's visible parts have all moved to the copy that follows its agent.
+		Assert.Equal(0, ShadyDealer.SP.transform.childCount);
 		Action toStart = () => { Toward(start.transform.position); Host.SetKey("Return", Events.curEventType == GameEventType.Race); };
 		Until(() => GameGUI.SP.shadyDealerPanel.gameObject.activeSelf, 3000, toStart);
 		Host.SetKey("Return", false);
@@ -411,8 +414,14 @@ public class EventTests
 		int cash = P.GetCash();
 		Func<Vector3> finish = () => GameObject.FindObjectsOfType(typeof(ShadyDealerEnd)).Cast<ShadyDealerEnd>().Select(e => e.transform.position).OrderBy(e => Vector3.Distance(e, Car.transform.position)).First();
 		Action race = () => { Toward(finish()); Host.SetKey("LeftShift", true); };
-		Until(() => !ShadyDealerStart.nowRacing, 3000, race);
+		// The rival's pace follows how much the player gains each frame, not the whole gap: it stays near its 55 while
+		// the player catches up and takes the lead; then the player brakes and the rival wins.
+		NavMeshAgent agent = ShadyDealer.SP.GetComponent<NavMeshAgent>();
+		float fastest = 0f;
+		Until(() => Car.transform.position.z > ShadyDealer.SP.transform.position.z + 10f, 3000, () => { race(); fastest = Mathf.Max(fastest, agent.speed); });
+		Assert.InRange(fastest, 55f, 60f);
 		Host.SetKey("LeftShift", false);
+		Until(() => !ShadyDealerStart.nowRacing, 3000, () => Host.SetAxis("Vertical", -1f));
 		Stop();
 		Assert.Equal("PopupTitle: SHADY_LOST_TITLE", Label("PopupTitle"));
 		Assert.Equal(cash - 1000, P.GetCash());

@@ -190,7 +190,33 @@ public class LevelTests
 		BigJump(0);
 		Assert.Contains(Tricks(), t => t.trickType == TrickType.Gap && t.trickString == "L0_BigJump" && t.score == 75);
 		Assert.Equal(UnityEngine.Object.FindObjectsOfType<GapTrigger>().Count(g => PlayerPrefs.GetInt(g.gapName) == 1), LevelManager.SP.gapsHitPerLevel[0]);
+
+		// A gap "To" whose starting point "From" overlaps its near end (z 1010..1020). Sitting in From on the ground and
+		// taking off long after elsewhere is no run through it; nor is flying through To alone, which starts no cool-down.
+		GameObject root = GameObject.Find("Level");
+		GapTrigger from = SceneTable.Add<GapTrigger>(SceneTable.Box("Gap_From", root, new Vector3(1000f, 10f, 1000f), new Vector3(20f, 20f, 40f), true), g => { g.gapName = "L0_From"; });
+		GapTrigger to = SceneTable.Add<GapTrigger>(SceneTable.Box("Gap_To", root, new Vector3(1000f, 10f, 1030f), new Vector3(20f, 20f, 40f), true), g => { g.gapName = "L0_To"; g.gapPoints = 200; g.startingPoint = from; });
+		SceneTable.Obj("marker", from.gameObject).AddComponent<MeshRenderer>();
+		SceneTable.Obj("marker", to.gameObject).AddComponent<MeshRenderer>();
+		Place(990f, 1.5f, 50);
+		Place(1070f, Car.transform.position.y, 100);
+		Place(1070f, 8f, 2);
+		Place(1040f, 8f, 5);
+		Assert.Equal(0, PlayerPrefs.GetInt("L0_To"));
+		Place(990f, 8f, 3);
+		Place(1015f, 8f, 3);
+		Assert.Contains(Tricks(), t => t.trickType == TrickType.Gap && t.trickString == "L0_To" && t.score == 200);
 		Assert.Empty(Host.Exceptions);
+	}
+
+	/// <summary>Puts the car upright and still at x 1000 and this z and height, and runs frames.</summary>
+	static void Place(float z, float y, int frames)
+	{
+		Car.transform.position = new Vector3(1000f, y, z);
+		Car.transform.rotation = Quaternion.identity;
+		Car.rigidbody.velocity = Vector3.zero;
+		Car.rigidbody.angularVelocity = Vector3.zero;
+		for (int i = 0; i < frames; i++) Host.Frame();
 	}
 
 	[Fact]

@@ -35,7 +35,8 @@ namespace UnityEngine
 		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
+		/// <summary>As Unity's: by index over the live list, so a child moved away during the loop shifts the next one past it.</summary>
+		public IEnumerator GetEnumerator() { for (int i = 0; i < children.Count; i++) yield return children[i]; }
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 		internal IEnumerable<Transform> Subtree()
 		{
