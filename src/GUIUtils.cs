@@ -115,17 +115,16 @@ public class GUIUtils : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The callback runs before the popup closes, so a callback that opens a new popup has that
-	/// popup hidden straight away.
+	/// The popup closes before the callback runs, so a callback may open a new popup.
 	/// </summary>
 	void PopupYesPressed() {
-		if(yesNoPopup != null) yesNoPopup(true);
 		popupRoot.SetActive(false);
+		if(yesNoPopup != null) yesNoPopup(true);
 	}
 	
 	void PopupNoPressed() {
-		if(yesNoPopup != null) yesNoPopup(false);
 		popupRoot.SetActive(false);
+		if(yesNoPopup != null) yesNoPopup(false);
 	}
 	
 	void PopupOKPressed() {

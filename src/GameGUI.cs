@@ -381,9 +381,8 @@ public class GameGUI : MonoBehaviour
         }
 
         mobileButtons.gameObject.SetActive(false);
-        // The z value is taken from the x position, and the nitro object's z likewise.
-        multiplierObject.transform.localPosition = new Vector3(multiplierObject.transform.localPosition.x, 175.3572f, multiplierObject.transform.localPosition.x);
-        nitroObject.transform.localPosition = new Vector3(-85, 54, nitroObject.transform.localPosition.x);
+        multiplierObject.transform.localPosition = new Vector3(multiplierObject.transform.localPosition.x, 175.3572f, multiplierObject.transform.localPosition.z);
+        nitroObject.transform.localPosition = new Vector3(-85, 54, nitroObject.transform.localPosition.z);
     }
 
     public void SetIntroText(string text_key)

@@ -402,7 +402,11 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
     /// </summary>
     void OnLobbyCreated(LobbyCreated_t pCallback, bool bIOFailure)
     {
+        // A failed creation gives no lobby (id 0).
+        if (bIOFailure || pCallback.m_ulSteamIDLobby == 0) { return; }
         lobby = new CSteamID(pCallback.m_ulSteamIDLobby);
+        // The room was left before the lobby came: it is left too.
+        if (PhotonNetwork.room == null) { LeaveSteamLobby(); return; }
         SteamMatchmaking.SetLobbyData(lobby, "room", PhotonNetwork.room.name);
     }
 

@@ -559,7 +559,7 @@ public class MainMenu : MonoBehaviour
     
     /// <summary>
     /// Asks at most twice: first after 2 hours of playtime, then after 4 hours (7200 s times
-    /// asks+1). The counter is saved before the popup is shown.
+    /// asks+1). The counter is set before the popup is shown, and RealQuit writes it.
     /// </summary>
     bool ShouldAskSteamReview()
     {

@@ -178,7 +178,8 @@ public class OptionsGUI : MonoBehaviour {
 		OnPress_CloseOptions();
 		
 		Application.LoadLevel(Application.loadedLevel);
-		StartCoroutine(DelayedOptionsReset());
+		// The reload destroys this object, so the profile kept across scenes runs the redraw.
+		PlayerManager.SP.StartCoroutine(DelayedOptionsReset());
 	}
 	
 	/// <summary>

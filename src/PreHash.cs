@@ -54,6 +54,7 @@ public class PreHash : MonoBehaviour {
         byte[] buffer = new byte[check.Length];
 
         check.Read(buffer, 0, (int)check.Length);
+        check.Close();
 
         return MD5Core.GetHashString(buffer);
     }

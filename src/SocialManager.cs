@@ -18,10 +18,10 @@ public class SocialManager : MonoBehaviour
 	/// right away so the unlock survives a restart.
 	/// </summary>
 	void UnlockNewsVan(){
-		MINEVELAnalyticsLayer.TrackEvent("game.socialmedia", "newsvanunlocked", "newsvanunlocked");
-
 		foreach(CarInfo ci in PlayerManager.SP.cars){
-			if(ci.specialUnlockType == CarSpecialUnlockType.socialmedia){
+			// A van already unlocked is left as it is.
+			if(ci.specialUnlockType == CarSpecialUnlockType.socialmedia && !ci.canBePurchased){
+				MINEVELAnalyticsLayer.TrackEvent("game.socialmedia", "newsvanunlocked", "newsvanunlocked");
 				ci.canBePurchased = true;
 				ci.wasJustUnlocked = true;
 				PlayerManager.SP.SaveInfo();

@@ -224,7 +224,7 @@ public class GarageTests
 	[Fact]
 	public void TanksCostTheirFixedPriceAndOneTooDearOpensTheShop()
 	{
-		ToGarage("tank", 30000);
+		ToGarage("tank", 30000, "car7unlocked", 1, "selectedCar", 7);
 		Press("OnPress_NextCar");
 		Press("OnPress_Unlock");
 		Assert.True(P.tankUnlocked[1]);
@@ -236,6 +236,9 @@ public class GarageTests
 		Press("OnPress_Unlock");
 		Assert.False(P.tankUnlocked[2]);
 		Assert.True(ShopGUI.SP.isVisible);
+		// Back: the bought tank stays chosen, and the car apart from it.
+		TestGame.Run("send Garage OnPress_BackToMain", "seconds 1");
+		Assert.Equal(new[] { 7, 1 }, new[] { P.selectedCar, P.selectedTank });
 	}
 
 	[Fact]

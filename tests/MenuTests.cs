@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -284,6 +286,18 @@ public class MenuTests
 		Assert.Equal("MAINMENU_STEAMREV_TITLE", Text("MinorPopupTitle"));
 		Assert.Equal(1, PlayerPrefs.GetInt("AskedReviewCount", 0));
 		Assert.False(Host.QuitRequested);
+		// Either answer ends the process at once (so: a run of play): the profile is written first, the count with it.
+		string file = TestGame.Prefs(null, "firstStartup", 1, "finishedTutorial", 1, "lastDay", Today(), "playTime", 8000f);
+		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+		foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "play.dll"), "--prefs", file }) start.ArgumentList.Add(arg);
+		using (Process play = Process.Start(start))
+		{
+			play.StandardInput.Write("seconds 4\nsend MainMenu OnPress_QuitGame\nframes 1\nsend MainMenu OnPress_PopupNo\n");
+			play.StandardInput.Close();
+			play.StandardOutput.ReadToEnd();
+			play.WaitForExit();
+		}
+		Assert.Contains("AskedReviewCount\ti\t1", File.ReadAllLines(file));
 
 		Menu("web");
 		TestGame.Run("send MobileBadges OnPress_Amazon", "send MobileBadges OnPress_Google", "send MainMenu OnPress_AddToSite");
