@@ -196,7 +196,6 @@ public class Event_Tag : BaseEvent
         {
             PlatformQualitySettings.SetMobileShader();
         }
-        CheckSPWin((int)currentScore);
         if (playerStunting != null)
         {
             playerStunting.EndCombo();
@@ -205,6 +204,8 @@ public class Event_Tag : BaseEvent
         {
             Debug.LogError("eventtag has a null playerstunting: eventend is called but eventstart was nevr called!? :S");
         }
+        // Judged after the last combo, whose props count.
+        CheckSPWin((int)currentScore);
         EventGUI.SP.SetEventText(Language.Get("EVENT_DONE"));
         EventGUI.SP.SetEventAnnouncement(Language.Get("EVENT_FINALSCORE")+": " + currentScore);
 

@@ -78,6 +78,8 @@ public class Event_TankBattle : BaseEvent
         Hashtable hashtable = new Hashtable();
         hashtable["kills"] = 0;
         hashtable["deaths"] = 0;
+        // Tank mode keeps "score" between battles (RemoveNetworkProperties): the last winner's would end this one at once.
+        hashtable["score"] = 0f;
         PhotonNetwork.SetPlayerCustomProperties(hashtable);
 
         GameManager.SP.Rerespawnvehicle(null);
@@ -112,9 +114,13 @@ public class Event_TankBattle : BaseEvent
 
     void OnDisable()
     {
-        foreach (GameObject ai in aiCars)
+        // At the battle's end (EventEnd) the bots stay ranked until the rewards; removing the event removes them.
+        if (EventManager.SP.eventState != GameEventState.InEvent)
         {
-            Destroy(ai);
+            foreach (GameObject ai in aiCars)
+            {
+                Destroy(ai);
+            }
         }
         EventGUI.SP.EnableTankBattleScoreboard(false);
     }

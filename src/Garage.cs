@@ -270,6 +270,7 @@ public class Garage : MonoBehaviour
 		}
 		else
 		{
+			loadingGame = true;
 			GarageGUI.SP.playFader.gameObject.SetActive(true);	
 		}
 	}

@@ -916,6 +916,8 @@ public class MainMenu : MonoBehaviour
 		if(lastDate < currDay) //one or more days
 		{
 			PlayerManager.SP.GiveCash(reward);
+			// Saved with the day it is paid for, so quitting from the menu keeps it.
+			PlayerManager.SP.SaveInfo();
 			
 			Invoke("DoWelcomePopup", 1);
 		}

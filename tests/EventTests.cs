@@ -279,10 +279,14 @@ public class EventTests
 		Renderer[] props = GameObject.Find("StuntObjects").GetComponentsInChildren<Renderer>();
 		Assert.Equal(6, props.Length);
 		// Straight on: over the big ramp and the two kickers, each piece a prop claimed by the jump's combo.
-		Until(() => Events.currentEvent.currentScore == 6f, 4000, FollowArrow);
-		Assert.All(props, r => Assert.Equal(new Color(0.5f, 1f, 0f), r.material.color));
-		Assert.StartsWith("FeedbackText: EVENT_TAGGED 3 EVENT_TAGGED_2", Label("FeedbackText"));
-		Until(() => !Events.currentEvent.enabled, 9000, FollowArrow);
+		Until(() => Events.currentEvent.currentScore == 3f, 4000, FollowArrow);
+		Assert.Equal(3, props.Count(r => r.material.color == new Color(0.5f, 1f, 0f)));
+		Until(() => (Label("FeedbackText") ?? "").StartsWith("FeedbackText: EVENT_TAGGED 3 EVENT_TAGGED_2"), 200, FollowArrow);
+		// The time runs out while the next jump's combo, over three more props, is still going: they count to the goal.
+		VehicleStunting stunts = Car.GetComponent<VehicleStunting>();
+		Until(() => stunts.currentCombo != null && stunts.currentCombo.score > 0, 4000, FollowArrow);
+		Events.currentEvent.timeLeft = 0.01f;
+		Until(() => !Events.currentEvent.enabled, 10, FollowArrow);
 		Stop();
 		Assert.Equal(6f, Props["score"]);
 		Assert.All(props, r => Assert.Equal(Color.white, r.material.color));
@@ -335,22 +339,29 @@ public class EventTests
 		Until(() => (int)Props["kills"] >= 1 && (int)Props["deaths"] >= 1, 8000, Fight);
 		Host.SetKey("Fire1", false);
 		Stop();
-		// The rest of the battle's time runs out at once.
+		// A bot leads, and the rest of the battle's time runs out at once: a lost battle.
+		bots[0].GetComponent<AIPlayer>().score = 1400f;
 		battle.timeLeft = 0.1f;
 		int below = 0;
 		Until(() => !battle.enabled, 100, () => below = Events.playerRanks.Count(r => r > Events.ranking));
 		TestGame.Run("frames 2");
 		float score = (float)Props["score"];
 		Assert.Equal((int)score, P.battleXP);
-		// The battle's board: the bots have left with the battle.
+		// The battle's board, with the bots ranked until the rewards; then they leave with the battle.
 		Assert.True(EventGUI.SP.TBSB_Parent.activeInHierarchy);
-		Assert.Equal("TankKills: " + Props["kills"], Label("TankKills"));
-		Assert.Equal("TankDeaths: " + Props["deaths"], Label("TankDeaths"));
+		Assert.Equal(6, Events.rankedPlayers.Length);
+		Assert.True(Events.ranking > 1);
+		int row = Array.FindIndex(Events.rankedPlayers, p => p.isLocal);
+		Assert.Equal(Props["kills"].ToString(), Label("TankKills").Substring("TankKills: ".Length).Split(" | ")[row]);
+		Assert.Equal(Props["deaths"].ToString(), Label("TankDeaths").Substring("TankDeaths: ".Length).Split(" | ")[row]);
 		int cash = P.GetCash();
 		PlayOut(null);
 		Assert.Equal(cash + below * 100 + (int)score, P.GetCash());
 		Assert.Equal((int)score, PlayerPrefs.GetInt("battleXP"));
 		Assert.Equal(1, PlayerPrefs.GetInt("totalTankMatches"));
+		Assert.Equal(0, P.totalMatchesWon);
+		TestGame.Run("frames 2");
+		Assert.Empty(Bots());
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -249,8 +249,10 @@ public class GarageTests
 		Assert.Equal(7, Application.loadedLevel);
 		Assert.True(GameUtils.IsInTankMode());
 		Assert.NotNull(Shown("tank_00"));
-		TestGame.Run("send Garage OnPress_SelectCar", "seconds 1");
+		// Browsing while the play fade runs changes nothing: the owned tank is the one played.
+		TestGame.Run("send Garage OnPress_SelectCar", "frames 1", "send Garage OnPress_NextCar", "seconds 1");
 		Assert.Equal(8, Application.loadedLevel);
+		Assert.Equal(0, PlayerManager.SP.selectedTank);
 	}
 
 	[Fact]

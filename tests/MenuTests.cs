@@ -127,6 +127,10 @@ public class MenuTests
 		Assert.Equal(1500, Profile.GetCash());
 		TestGame.Run("seconds 1");
 		Assert.Equal("WELCOMEBACK_TEXT\n$500", Text("PopupText"));
+		// Quitting from the menu, and starting again the same day: the cash was kept, and is not paid twice.
+		Host.Shutdown();
+		Menu("desktop", prefs, false);
+		Assert.Equal(1500, Profile.GetCash());
 		TestGame.Run("send GUIUtils PopupOKPressed", "send MainMenu OnPress_Garage", "seconds 1");
 		Assert.Equal(1500, PlayerManager.SP.GetCash());
 		Host.Shutdown();
