@@ -402,8 +402,9 @@ public class VehiclePhysics : MonoBehaviour {
 		float minZ = 1000.0f;
 		float maxZ = -1000.0f;
 		foreach(Wheel wheel in wheels){
-			minZ = Mathf.Min(minZ, Vector3.Dot(wheel.transform.position - transform.position, transform.forward));
-			maxZ = Mathf.Max(maxZ, Vector3.Dot(wheel.transform.position - transform.position, transform.forward));
+			float z = Vector3.Dot(wheel.transform.position - transform.position, transform.forward);
+			minZ = Mathf.Min(minZ, z);
+			maxZ = Mathf.Max(maxZ, z);
 		}
 		steering.wheelBase = maxZ - minZ;
 	}

@@ -194,10 +194,8 @@ public class LevelTests
 		// A gap "To" whose starting point "From" overlaps its near end (z 1010..1020). Sitting in From on the ground and
 		// taking off long after elsewhere is no run through it; nor is flying through To alone, which starts no cool-down.
 		GameObject root = GameObject.Find("Level");
-		GapTrigger from = SceneTable.Add<GapTrigger>(SceneTable.Box("Gap_From", root, new Vector3(1000f, 10f, 1000f), new Vector3(20f, 20f, 40f), true), g => { g.gapName = "L0_From"; });
-		GapTrigger to = SceneTable.Add<GapTrigger>(SceneTable.Box("Gap_To", root, new Vector3(1000f, 10f, 1030f), new Vector3(20f, 20f, 40f), true), g => { g.gapName = "L0_To"; g.gapPoints = 200; g.startingPoint = from; });
-		SceneTable.Obj("marker", from.gameObject).AddComponent<MeshRenderer>();
-		SceneTable.Obj("marker", to.gameObject).AddComponent<MeshRenderer>();
+		GapTrigger from = SceneTable.Gap(root, "L0_From", new Vector3(1000f, 10f, 1000f), new Vector3(20f, 20f, 40f), 0, null);
+		SceneTable.Gap(root, "L0_To", new Vector3(1000f, 10f, 1030f), new Vector3(20f, 20f, 40f), 200, from);
 		Place(990f, 1.5f, 50);
 		Place(1070f, Car.transform.position.y, 100);
 		Place(1070f, 8f, 2);

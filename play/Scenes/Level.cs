@@ -140,7 +140,7 @@ public static partial class SceneTable
 	}
 
 	/// <summary>A gap trigger from below the ground up high, with its marker renderer.</summary>
-	static GapTrigger Gap(GameObject parent, string gapName, Vector3 centre, Vector3 size, int points, GapTrigger startingPoint)
+	public static GapTrigger Gap(GameObject parent, string gapName, Vector3 centre, Vector3 size, int points, GapTrigger startingPoint)
 	{
 		GameObject go = Box("Gap_" + gapName, parent, centre, size, true);
 		Add<MeshRenderer>(Obj("marker", go));
