@@ -406,8 +406,8 @@ public class GameManager : Photon.MonoBehaviour
 					// Rooms without a freeSlots property are joined on the room-size check alone.
 					if (room.customProperties.ContainsKey("freeSlots"))
 					{
-						int skagga = (int)room.customProperties["freeSlots"];
-						if (skagga > 0)
+						int freeSlots = (int)room.customProperties["freeSlots"];
+						if (freeSlots > 0)
 						{
 							PhotonNetwork.JoinRoom(room);
 
@@ -437,8 +437,8 @@ public class GameManager : Photon.MonoBehaviour
 			{
 				if (room.customProperties.ContainsKey("freeSlots"))
 				{
-					int skagga = (int)room.customProperties["freeSlots"];
-					if (skagga > 0)
+					int freeSlots = (int)room.customProperties["freeSlots"];
+					if (freeSlots > 0)
 					{
 						PhotonNetwork.JoinRoom(room);
 
@@ -681,10 +681,10 @@ public class GameManager : Photon.MonoBehaviour
 			return;
 		}
 
-		GameObject rerespawnme = vehicleToRespawn;
+		GameObject vehicle = vehicleToRespawn;
 		if (vehicleToRespawn == null)
 		{
-			rerespawnme = currentVehicle.gameObject;
+			vehicle = currentVehicle.gameObject;
 		}
 
 		Vector3 spawnPoint = new Vector3(500, 10, 500);
@@ -703,14 +703,14 @@ public class GameManager : Photon.MonoBehaviour
 			spawnRotation = s.transform.rotation;
 		}
 
-		rerespawnme.GetComponent<VehiclePhysics>().Reset();
-		rerespawnme.GetComponent<VehicleGraphics>().Reset();
-		rerespawnme.transform.position = spawnPoint;
-		rerespawnme.transform.rotation = spawnRotation;
+		vehicle.GetComponent<VehiclePhysics>().Reset();
+		vehicle.GetComponent<VehicleGraphics>().Reset();
+		vehicle.transform.position = spawnPoint;
+		vehicle.transform.rotation = spawnRotation;
 
-		if (rerespawnme.GetComponent<AIPlayer>())
+		if (vehicle.GetComponent<AIPlayer>())
 		{
-			rerespawnme.GetComponent<AIPlayer>().Reset();
+			vehicle.GetComponent<AIPlayer>().Reset();
 		}
 
 		if (vehicleToRespawn == null)
@@ -970,20 +970,20 @@ public class GameManager : Photon.MonoBehaviour
 		RemoveAllOtherPlayers();
 	}
 
-	public void AssignNewCarViewID(GameObject carr, int viewID)
+	public void AssignNewCarViewID(GameObject car, int viewID)
 	{
-		if (carr != null && viewID != -1)
+		if (car != null && viewID != -1)
 		{
-			PhotonView carrsPhotonView = carr.transform.GetComponent<PhotonView>();
+			PhotonView carPhotonView = car.transform.GetComponent<PhotonView>();
 			// The view is first removed from PUN's local bookkeeping under its old ID, then
 			// re-registered under the new ID; an ID that is already registered is left pointing at
 			// its existing view.
-			PhotonNetwork.networkingPeer.LocalCleanPhotonView(carrsPhotonView);
-			carrsPhotonView.viewID = viewID;
+			PhotonNetwork.networkingPeer.LocalCleanPhotonView(carPhotonView);
+			carPhotonView.viewID = viewID;
 
 			if (!PhotonNetwork.networkingPeer.photonViewList.ContainsKey(viewID))
 			{
-				PhotonNetwork.networkingPeer.photonViewList.Add(viewID, carrsPhotonView);
+				PhotonNetwork.networkingPeer.photonViewList.Add(viewID, carPhotonView);
 			}
 		}
 	}
@@ -1226,37 +1226,37 @@ public class GameManager : Photon.MonoBehaviour
 	{
 		foreach (PhotonPlayer p in PhotonNetwork.playerList)
 		{
-			string nn = p.name;
+			string playerName = p.name;
 
 			if (GameUtils.IsStandalone())
 			{
-				nn = nn.Replace("iPod Touch", "PC");
+				playerName = playerName.Replace("iPod Touch", "PC");
 
-				nn = nn.Replace(" Touch", "PC");
+				playerName = playerName.Replace(" Touch", "PC");
 
-				nn = nn.Replace("iPad", "PC");
-				nn = nn.Replace("iPhone", "PC");
+				playerName = playerName.Replace("iPad", "PC");
+				playerName = playerName.Replace("iPhone", "PC");
 			}
 
 			// A name already cached for the player is kept, so a randomly generated fallback name
 			// does not change on every rebuild.
 			if (playerNameCache.ContainsKey(p))
 			{
-				nn = playerNameCache[p];
+				playerName = playerNameCache[p];
 			}
 
-			if (!ValidName(nn))
+			if (!ValidName(playerName))
 			{
-				nn = "CrashDriver " + UnityEngine.Random.Range(1, 999);
+				playerName = "CrashDriver " + UnityEngine.Random.Range(1, 999);
 			}
 
 			if (playerNameCache.ContainsKey(p))
 			{
-				playerNameCache[p] = nn;
+				playerNameCache[p] = playerName;
 			}
 			else
 			{
-				playerNameCache.Add(p, nn);
+				playerNameCache.Add(p, playerName);
 			}
 		}
 	}
