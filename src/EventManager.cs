@@ -288,14 +288,14 @@ public class EventManager : Photon.MonoBehaviour
 			EventGUI.SP.SetEventText(message);
 
 			//count the number of people that are still in the event
-			int playersNotInEvent = 0;
+			int playersInEvent = 0;
 			foreach (PhotonPlayer pl in PhotonNetwork.playerList)
 			{
 				if (pl.customProperties["inEvent"] != null)
-					playersNotInEvent++;
+					playersInEvent++;
 			}
 	
-			if (playersNotInEvent == 0 && timeLeftTillNextState < -3)
+			if (playersInEvent == 0 && timeLeftTillNextState < -3)
 			{
 				RemoveEventInfo();
 			}
@@ -517,9 +517,9 @@ public class EventManager : Photon.MonoBehaviour
 			{
 				//find the location to spawn the power up
 				Vector3 basePos = new Vector3(750, 300, 750);
-				Vector3 spawnFrom90to2790 = basePos + new Vector3(Random.Range(-600, 600), Random.Range(-25, 25), Random.Range(-600, 600));
+				Vector3 spawnPos = basePos + new Vector3(Random.Range(-600, 600), Random.Range(-25, 25), Random.Range(-600, 600));
 
-				photonView.RPC("SpawnPickup", PhotonTargets.All, spawnFrom90to2790);
+				photonView.RPC("SpawnPickup", PhotonTargets.All, spawnPos);
 			}
 			
 		}
@@ -670,16 +670,16 @@ SpawnPickup(po);
 			
 			Vector3 offset = Vector3.zero;
 			
-			int num = 5;
+			int carsPerRow = 5;
 			float w = 7;
-			int i = numPlayersJoined % num;
+			int i = numPlayersJoined % carsPerRow;
 			
 			if (i % 2 == 0)
 				offset.x = (i / 2) * w;
 			else
 				offset.x = -(((i+ 1) / 2) * w);
 			
-			int n = numPlayersJoined / num;
+			int n = numPlayersJoined / carsPerRow;
 			offset.z = n*-15;
 			
 			targetPos += first.transform.TransformDirection(offset);
@@ -842,8 +842,8 @@ SpawnPickup(po);
 			return (int)GameEventType.TankBattle;
 
 		int newEvent = Random.Range (1, 7);
-		bool whynot = (PhotonNetwork.playerList.Length == 1 && newEvent == 6);
-		if (newEvent == (int)lastEvent  || whynot) return GetRandomEvent();
+		bool bombWithoutOthers = (PhotonNetwork.playerList.Length == 1 && newEvent == 6);
+		if (newEvent == (int)lastEvent  || bombWithoutOthers) return GetRandomEvent();
 		return newEvent;
 
 	}
