@@ -161,7 +161,7 @@ public class EventManager : Photon.MonoBehaviour
 			{
 				int newEvent = GetRandomEvent();
 				
-				if(newEvent == 1)	//race
+				if(newEvent == (int)GameEventType.Race)	//race
 				{
 					SelectRaceTrack();	
 				}
@@ -842,7 +842,7 @@ SpawnPickup(po);
 			return (int)GameEventType.TankBattle;
 
 		int newEvent = Random.Range (1, 7);
-		bool bombWithoutOthers = (PhotonNetwork.playerList.Length == 1 && newEvent == 6);
+		bool bombWithoutOthers = (PhotonNetwork.playerList.Length == 1 && newEvent == (int)GameEventType.PassTheBomb);
 		if (newEvent == (int)lastEvent  || bombWithoutOthers) return GetRandomEvent();
 		return newEvent;
 
