@@ -50,7 +50,7 @@ public class GameManager : Photon.MonoBehaviour
 
 		if (GameUtils.IsInTankMode())
 		{
-			for (int i = 1; i <= 5; i++)
+			for (int i = 1; i <= LevelManager.numTankLevels; i++)
 			{
 				tankLevels.Add(GameObject.Find("LEVEL_" + i));
 			}
