@@ -345,7 +345,7 @@ public class LevelManager : MonoBehaviour
 
         // Integer counts are cast to float so the division does not truncate; a zero total here
         // gives NaN or infinity before the clamp.
-        float progGaps = Mathf.Clamp((float)gapsHitPerLevel[level] / (float)totalGapsPerLevel[level], 0, 1);
+        float progGaps = Mathf.Clamp((float)gapsHitPerLevel[level] / totalGapsPerLevel[level], 0, 1);
         // Min caps extra wins at the target, so going past it adds no progress.
         float progEventsWon = Mathf.Clamp(Mathf.InverseLerp(0, GetLevelTargetEventsWon(level), Mathf.Min(GetLevelTargetEventsWon(level), eventsWon[level])), 0, 1);
         float progScore = Mathf.Clamp(Mathf.InverseLerp(0, GetLevelTargetScore(level), Mathf.Min(GetLevelTargetScore(level), totalScore[level])), 0, 1);
