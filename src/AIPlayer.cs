@@ -7,7 +7,7 @@ using UnityEngine;
 public class AIPlayer : MonoBehaviour
 {
 	/// <summary>
-	/// The bot's stand-in player (name, score for the ranking).
+	/// The bot's own PhotonPlayer (name, score for the ranking).
 	/// </summary>
 	public PhotonPlayer player;
 	public float score;
@@ -29,7 +29,7 @@ public class AIPlayer : MonoBehaviour
 	float timeBetweenRetargets = 3;
 
 	/// <summary>
-	/// The stand-in player takes the car's view ID (-2, -3, ...) as its ID, so it is told apart from real players.
+	/// The bot's PhotonPlayer takes the car's view ID (-2, -3, ...) as its ID, so it is told apart from real players.
 	/// </summary>
 	void Awake()
 	{
