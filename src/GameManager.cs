@@ -475,14 +475,14 @@ public class GameManager : Photon.MonoBehaviour
 			freeSlots = 6;
 		}
 
-		Hashtable customRooms = new Hashtable();
-		customRooms["level"] = Application.loadedLevel + string.Empty;
-		customRooms["freeSlots"] = freeSlots;
-		customRooms["gameversion"] = GameUtils.buildSettings.gameVersion;
+		Hashtable customRoomProperties = new Hashtable();
+		customRoomProperties["level"] = Application.loadedLevel + string.Empty;
+		customRoomProperties["freeSlots"] = freeSlots;
+		customRoomProperties["gameversion"] = GameUtils.buildSettings.gameVersion;
 
 		// level, freeSlots and gameversion are listed as lobby-visible properties so JoinGameCO
 		// can filter rooms by them.
-		PhotonNetwork.CreateRoom(null, true, true, maxPlayers, customRooms, new string[] { "level", "freeSlots", "gameversion" });
+		PhotonNetwork.CreateRoom(null, true, true, maxPlayers, customRoomProperties, new string[] { "level", "freeSlots", "gameversion" });
 	}
 
 	void OnCreatedRoom()
