@@ -195,12 +195,12 @@ public class Event_TankBattle : BaseEvent
         EventGUI.SP.endLevel = PlayerManager.SP.GetPlayerBattleLevelFloat();
         Debug.Log("end "+EventGUI.SP.endLevel);
         
-        int brats = 0;
+        int playersBeaten = 0;
         foreach (int rank in EventManager.SP.playerRanks)
         {
-            if (rank > EventManager.SP.ranking) brats++;
+            if (rank > EventManager.SP.ranking) playersBeaten++;
         }
-        endReward += (int)(brats * 100f);
+        endReward += (int)(playersBeaten * 100f);
 
         EventGUI.SP.SetEventText(Language.Get("EVENT_DONE"));
         EventGUI.SP.EnableTankBattleScoreboard(true);
@@ -394,8 +394,8 @@ public class Event_TankBattle : BaseEvent
                 {
                     // Comeback bonus grows with the death streak: 3 deaths give 10, 5 deaths give
                     // 30.
-                    int dsetbonus = (aip.deathStreak-2) * 10;
-                    aip.score += dsetbonus;
+                    int comebackBonus = (aip.deathStreak-2) * 10;
+                    aip.score += comebackBonus;
                 }
                 aip.deathStreak = 0;
 
@@ -436,10 +436,10 @@ public class Event_TankBattle : BaseEvent
                 // streak bonus below includes this kill.
                 if (deathStreak >= 3)
                 {
-                    int dsetbonus = (deathStreak - 2) * 10;
-                    AddScore(dsetbonus);
+                    int comebackBonus = (deathStreak - 2) * 10;
+                    AddScore(comebackBonus);
                     AudioManager.SP.PlaySound("multiplier");
-                    EventGUI.SP.ShowFeedback(Language.Get("TANKBATTLE_COMEBACK", "TankBattle") + PointString(dsetbonus), Color.green);
+                    EventGUI.SP.ShowFeedback(Language.Get("TANKBATTLE_COMEBACK", "TankBattle") + PointString(comebackBonus), Color.green);
                     statsComebacks++;
                 }
                 deathStreak = 0;
@@ -552,7 +552,7 @@ public class Event_TankBattle : BaseEvent
     public void WeKilled()
     {
         killStreak++;
-        int temp = (int)PhotonNetwork.player.customProperties["kills"];
+        int tempKills = (int)PhotonNetwork.player.customProperties["kills"];
         PlayerManager.SP.tankKills[PlayerManager.SP.selectedTank]++;
         PlayerManager.SP.totalKills++;
         if (killStreak > PlayerManager.SP.highestKillStreak)
@@ -560,7 +560,7 @@ public class Event_TankBattle : BaseEvent
             PlayerManager.SP.highestKillStreak = killStreak;
         }
         Hashtable hashtab = new Hashtable();
-        hashtab["kills"] = temp + 1;
+        hashtab["kills"] = tempKills + 1;
         PhotonNetwork.SetPlayerCustomProperties(hashtab);
     }
 
