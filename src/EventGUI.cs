@@ -36,7 +36,7 @@ public class EventGUI : MonoBehaviour
 	
 	public Transform[] scoreboardDisablers;
 	
-	Vector3 orginalEventScale;
+	Vector3 originalEventScale;
 	
 	void Awake() {
 		SP = this;
@@ -49,7 +49,7 @@ public class EventGUI : MonoBehaviour
 		specialMessageTopText.gameObject.SetActive(false);
 		specialMessageBotText.gameObject.SetActive(false);
 		
-		orginalEventScale = eventText.transform.localScale;
+		originalEventScale = eventText.transform.localScale;
 		
 		if (!GameUtils.IsWeb())
 		{
@@ -101,7 +101,7 @@ public class EventGUI : MonoBehaviour
 	
 	public void AnimateProgressbar()
 	{
-		StartCoroutine(Do());
+		StartCoroutine(AnimateProgressbarRoutine());
 	}
 
 	/// <summary>
@@ -109,7 +109,7 @@ public class EventGUI : MonoBehaviour
 	/// level and the fraction is the bar fill. For example, 3.4 to 4.1 is about 140 steps and
 	/// crosses one level-up.
 	/// </summary>
-	IEnumerator Do()
+	IEnumerator AnimateProgressbarRoutine()
 	{
 		yield return new WaitForSeconds(1f);
 		
@@ -117,7 +117,7 @@ public class EventGUI : MonoBehaviour
 
 		while(startLevel <= endLevel)
 		{
-			float levelup = startLevel;
+			float previousLevel = startLevel;
 			startLevel+=0.005f;
 			
 			yield return new WaitForSeconds (0.001f);
@@ -135,7 +135,7 @@ public class EventGUI : MonoBehaviour
 			
 			// The fraction only drops when the integer part rolls over, so 3.998 to 4.003 plays
 			// the level-up sound once.
-			if(startLevel % 1 < levelup % 1)
+			if(startLevel % 1 < previousLevel % 1)
 				AudioManager.SP.PlaySound("lvl-up");
 		}
 		audio.Stop();
@@ -366,10 +366,10 @@ public class EventGUI : MonoBehaviour
 		// header, so it never overlaps the longest name.
 		float offsetMax = 25f;
 		Vector2 size = scoreboardPlayers.font.CalculatePrintedSize(pText, true, UIFont.SymbolStyle.Uncolored) * scoreboardPlayers.transform.localScale.x;
-		Vector2 tabName = scoreboardPlayerTabText.font.CalculatePrintedSize(scoreboardPlayerTabText.text, true, UIFont.SymbolStyle.Uncolored) * scoreboardPlayerTabText.transform.localScale.x;
+		Vector2 tabSize = scoreboardPlayerTabText.font.CalculatePrintedSize(scoreboardPlayerTabText.text, true, UIFont.SymbolStyle.Uncolored) * scoreboardPlayerTabText.transform.localScale.x;
 		
 		float xScore = scoreboardPlayers.transform.localPosition.x + size.x + offsetMax;
-		float xScoreTab = scoreboardPlayerTabText.transform.localPosition.x + tabName.x + offsetMax;
+		float xScoreTab = scoreboardPlayerTabText.transform.localPosition.x + tabSize.x + offsetMax;
 		
 		scoreboardScore.transform.localPosition = new Vector3(Mathf.Max(xScore, xScoreTab), scoreboardScore.transform.localPosition.y, scoreboardScore.transform.localPosition.z);
 		
@@ -418,7 +418,7 @@ public class EventGUI : MonoBehaviour
 		// keeps any running scale effect.
 		if (infoMessage != eventText.text)
 		{
-			eventText.transform.localScale = orginalEventScale;
+			eventText.transform.localScale = originalEventScale;
 		}
 
 		eventText.text = infoMessage;
