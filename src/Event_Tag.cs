@@ -87,7 +87,7 @@ public class Event_Tag : BaseEvent
             return;
         }
         List<int> claimedObjects = new List<int>();
-        int newProps = 0, stolenProps = 0, claimedProps=0, highestscore=0;
+        int newProps = 0, stolenProps = 0, unbeatenProps=0, highestscore=0;
         foreach (int objecthit in objectsHit)
         {
             if (comboScore >= maxScore[objecthit])
@@ -113,7 +113,7 @@ public class Event_Tag : BaseEvent
                 // the "score needed" message with the highest bar among them.
                 if (ownedByMe[objecthit] == false)
                 {
-                    claimedProps++;
+                    unbeatenProps++;
                     if (maxScore[objecthit] > highestscore)
                     {
                         highestscore = (int)maxScore[objecthit];
@@ -138,18 +138,18 @@ public class Event_Tag : BaseEvent
             EventGUI.SP.ShowFeedback(feedback, new Color(0.5f, 1, 0), 3);
             AudioManager.SP.PlaySound("tag");
         }
-        else if (claimedProps>0)
+        else if (unbeatenProps>0)
         {
             EventGUI.SP.ShowFeedback(Language.Get("EVENT_TAG_SCORENEEDED") + " " + highestscore.ToString("N0") + " "+Language.Get("EVENT_TAG_SCORENEEDED_2"), new Color(0.95f, 0.1f, 0.1f), 4.5f);
         }
 
         // Props already owned but beaten again raise their bar too, so they are sent as well.
-        int[] aSize = claimedObjects.ToArray();
-        if (aSize.Length > 0 && PhotonNetwork.connected)
+        int[] claimedIndices = claimedObjects.ToArray();
+        if (claimedIndices.Length > 0 && PhotonNetwork.connected)
         {
             // Only claimed indices and the winning score are sent; receivers apply the same >=
             // comparison against their own maxScore.
-            photonView.RPC("ObjectsClaimed", PhotonTargets.Others, comboScore, aSize);
+            photonView.RPC("ObjectsClaimed", PhotonTargets.Others, comboScore, claimedIndices);
         }
     }
 
