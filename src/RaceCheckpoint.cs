@@ -40,10 +40,10 @@ public class RaceCheckpoint : MonoBehaviour {
 			Gizmos.DrawLine(transform.position, nextCheckpoint.transform.position);
 			// Draws an arrowhead at the midpoint pointing from this checkpoint toward the next
 			// one.
-			Vector3 cTob = transform.position - nextCheckpoint.transform.position;
-			Vector3 forward = cTob.normalized;
-			Vector3 right = Vector3.Cross(cTob, Vector3.up).normalized;
-			Vector3 center = nextCheckpoint.transform.position + cTob * 0.5f;
+			Vector3 nextToThis = transform.position - nextCheckpoint.transform.position;
+			Vector3 forward = nextToThis.normalized;
+			Vector3 right = Vector3.Cross(nextToThis, Vector3.up).normalized;
+			Vector3 center = nextCheckpoint.transform.position + nextToThis * 0.5f;
 			Gizmos.DrawRay(center, (forward + right) * 2f);
 			Gizmos.DrawRay(center, (forward - right) * 2f);
 		}
