@@ -16,12 +16,12 @@ public class TankStatsModifier : MonoBehaviour {
 	void Start () {
 		// Stats run 0..10 and map linearly. Lerp clamps, so values above 10 act as 10. At 5, fire
 		// power is 1750 and reload is 2.15 s. A higher fireRate gives a shorter reload.
-		float fp = Mathf.Lerp(minFirePower, maxFirePower, ((float)firePower)/10);
-		float fr = Mathf.Lerp(worstReloadTime,bestReloadTime, ((float)fireRate)/10);
+		float shotPower = Mathf.Lerp(minFirePower, maxFirePower, ((float)firePower)/10);
+		float reloadTime = Mathf.Lerp(worstReloadTime,bestReloadTime, ((float)fireRate)/10);
 		Shooter [] shooters = GetComponentsInChildren<Shooter>();
 		foreach(Shooter shooter in shooters){
-			shooter.reloadTime = shooter.originalReloadTime = fr;
-			shooter.firepower = fp;
+			shooter.reloadTime = shooter.originalReloadTime = reloadTime;
+			shooter.firepower = shotPower;
 		}
 		
 		// tankMass 5 gives mass 500.
