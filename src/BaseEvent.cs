@@ -51,8 +51,8 @@ public class BaseEvent : Photon.MonoBehaviour
 	{
 		// True only when in a room alone; with no room at all (offline) this is false and the
 		// event stays multiplayer.
-		bool NotConnectedOrIsAlone = PhotonNetwork.room != null && !(PhotonNetwork.room.playerCount > 1);
-		if(NotConnectedOrIsAlone)
+		bool aloneInRoom = PhotonNetwork.room != null && !(PhotonNetwork.room.playerCount > 1);
+		if(aloneInRoom)
 		{
 			singlePfailedText = failedText;
 			singlePlayerGoal = PlayerPrefs.GetInt("eventSP" + this.GetEventName(), defaultTarget);
