@@ -329,7 +329,7 @@ public class VehiclePhysics : MonoBehaviour {
 		float adjustedMaxTurnSpeed = 1.0f;
 		
 		//The only time we aren't driving backwards is when we're driving forwards.
-		float forwardVelocity = Mathf.Sign(chassis.forwardVelocity);
+		float driveDirection = Mathf.Sign(chassis.forwardVelocity);
 		
 		//If we're grounded (and also not skidding since that's not been implemented properly yet), do a normal turn.
 		if(chassis.onGround && !chassis.skidding){
@@ -349,7 +349,7 @@ public class VehiclePhysics : MonoBehaviour {
 			float maxAccelDelta = steering.turnAccel * adjustedMaxTurnSpeed * speedPerc * Time.fixedDeltaTime;
 			
 			//this is the target speed, its how fast we want to go
-			float targetSpeed = maxTurnSpeed * forwardVelocity * input.steeringInput;
+			float targetSpeed = maxTurnSpeed * driveDirection * input.steeringInput;
 			
 			//the turn speed delta is the difference between the target speed and the current speed. we need to go at that
       		float turnSpeedDelta = targetSpeed - steering.turnSpeed.y;
@@ -373,7 +373,7 @@ public class VehiclePhysics : MonoBehaviour {
 			}
 			
 			//Calculate turn speed depending on stunting model
-			steering.turnSpeed.y += stunting.griplessTurnAccel * speedPerc * forwardVelocity * Time.fixedDeltaTime * input.steeringInput;
+			steering.turnSpeed.y += stunting.griplessTurnAccel * speedPerc * driveDirection * Time.fixedDeltaTime * input.steeringInput;
 			// In the air or while skidding, yaw comes from acceleration with friction, so turning
 			// keeps momentum instead of snapping to a target.
 			steering.turnSpeed.y -= steering.turnSpeed.y * stunting.turnFriction * Time.fixedDeltaTime;
@@ -517,8 +517,8 @@ public class VehiclePhysics : MonoBehaviour {
 					Vector3 cross = Vector3.Cross(transform.up, stunting.predictedNormal);
 					// Vector3.Angle returns degrees, so the correction turns faster the more the
 					// car is off, and slows as it lines up.
-					float dot = Vector3.Angle(transform.up, stunting.predictedNormal);
-					float speed = dot * stunting.correctionSpeed * mult * Time.fixedDeltaTime;
+					float angle = Vector3.Angle(transform.up, stunting.predictedNormal);
+					float speed = angle * stunting.correctionSpeed * mult * Time.fixedDeltaTime;
 					transform.Rotate(cross, speed, Space.World);
 				}else{
 					//If we're in velocity mode, point in the velocity direction and a bit in the normal direction
