@@ -44,15 +44,15 @@ public class VehicleGraphics : Photon.MonoBehaviour {
 	float lastHitByTime;
 
 	void Awake(){
-		List<Renderer> woodOptimizeRenderers = new List<Renderer>();
+		List<Renderer> childRenderers = new List<Renderer>();
 		Component [] rends = transform.GetComponentsInChildren(typeof(Renderer));
 		foreach(Renderer render in rends){
-			woodOptimizeRenderers.Add(render);
+			childRenderers.Add(render);
 		}
 		
 		// On low-end devices and Android, every child renderer is passed to SetDiffuseRenderer.
 		if(GameUtils.IsLowEndDevice() || Application.platform == RuntimePlatform.Android){
-			PlatformQualitySettings.SetDiffuseRenderer(woodOptimizeRenderers.ToArray());
+			PlatformQualitySettings.SetDiffuseRenderer(childRenderers.ToArray());
 		}
 	}
 	
@@ -274,9 +274,9 @@ public class VehicleGraphics : Photon.MonoBehaviour {
 			// effect plays above 10 and above 1.2 times own speed; a vehicle hit plays it below, once a pair.
 			float frontalspeed = Vector3.Dot(collision.contacts[0].normal, collision.relativeVelocity);
 			//Direction compare 0..1
-			float directioncomparation = frontalspeed/ GetComponent<Rigidbody>().velocity.magnitude;
+			float directionComparison = frontalspeed/ GetComponent<Rigidbody>().velocity.magnitude;
 			
-			if(frontalspeed > 10 && directioncomparation > 1.2f && GameUtils.AreWeInGame() && !collision.gameObject.GetComponent<VehiclePhysics>()){
+			if(frontalspeed > 10 && directionComparison > 1.2f && GameUtils.AreWeInGame() && !collision.gameObject.GetComponent<VehiclePhysics>()){
 				EffectsManager.SP.SpawnEffect("VehicleCollision", collision.contacts[0].point + Vector3.up * 0.75f);
 				AudioManager.SP.PlaySound("car-colission-0"+Random.Range(1,4),null,false,Random.Range(0.4f,0.8f),true,Random.Range(0.9f,1.1f)).transform.position = collision.contacts[0].point;
 			}		 
@@ -320,12 +320,12 @@ public class VehicleGraphics : Photon.MonoBehaviour {
 		EffectsManager.SP.SpawnEffect("BombExplosion", explosionPos);
 		AudioManager.SP.PlaySound ("bomb-explode",null,false,1,true,1).transform.position = explosionPos;
 		
-		bool amIHit = false;
+		bool hitAnyone = false;
 		
 		//Damage nearby ground vehicles
 		foreach (GameObject gameObj in GameManager.SP.GetAllPlayers()){
 			if(gameObject != gameObj && Vector3.Distance(explosionPos,gameObj.transform.position) < radius*0.8f){
-				amIHit = true;
+				hitAnyone = true;
 				
 				//Whoever tanks, get last hit by this person
 				gameObj.GetComponent<VehicleGraphics>().lastHitBy = whoShot;
@@ -369,7 +369,7 @@ public class VehicleGraphics : Photon.MonoBehaviour {
 			photonView.RPC("NetworkedExplosion", PhotonTargets.Others, explosionPos, radius, firepower);
 			
 			// Counts once per explosion, however many vehicles were hit.
-			if(amIHit && GameUtils.IsInTankMode()){
+			if(hitAnyone && GameUtils.IsInTankMode()){
 				PlayerManager.SP.totalHits++;
 			}
 		}
