@@ -43,7 +43,7 @@ public class MainMenu : MonoBehaviour
     /// Level number parsed from the friend's room properties when joining through the friend
     /// dialog; stays -1 otherwise.
     /// </summary>
-    int mainMenuJoin = -1;
+    int friendJoinLevel = -1;
     
     /// <summary>
     /// Cleared by OnUpdatedFriendList; OnPress_FriendJoin spins on it after FindFriends.
@@ -214,15 +214,15 @@ public class MainMenu : MonoBehaviour
 			
 			for( int i = 0; i < total; ++i)
 			{
-				Achievement achit = (Achievement) i;
+				Achievement achievement = (Achievement) i;
         		// Web builds hide these eight achievements; t counts only the rows actually shown
         		// so the list stays contiguous.
-        		if (GameUtils.IsWeb() && (achit == Achievement.COMPLETED_LEVEL_3 || achit == Achievement.COMPLETED_LEVEL_4 || achit == Achievement.COLLECT_30_CARS || achit == Achievement.FULLY_LEVEL_30_CARS || achit == Achievement.FULLY_LEVEL_20_CARS || achit == Achievement.COLLECT_20_CARS || achit == Achievement.GET_SPECIAL_CARS || achit == Achievement.SHOT_PLAYER))
+        		if (GameUtils.IsWeb() && (achievement == Achievement.COMPLETED_LEVEL_3 || achievement == Achievement.COMPLETED_LEVEL_4 || achievement == Achievement.COLLECT_30_CARS || achievement == Achievement.FULLY_LEVEL_30_CARS || achievement == Achievement.FULLY_LEVEL_20_CARS || achievement == Achievement.COLLECT_20_CARS || achievement == Achievement.GET_SPECIAL_CARS || achievement == Achievement.SHOT_PLAYER))
 				{
 					continue;
 				}
 				
-				MainMenuGUI.SP.SetAchievement(Achievements.SP.GetAchievTitle(achit, "_TITLE"), Achievements.SP.GetAchievTitle(achit, "_EARNED"), Achievements.SP.GetAchievTitle(achit, string.Empty), Achievements.GotAchievement(achit), t);
+				MainMenuGUI.SP.SetAchievement(Achievements.SP.GetAchievTitle(achievement, "_TITLE"), Achievements.SP.GetAchievTitle(achievement, "_EARNED"), Achievements.SP.GetAchievTitle(achievement, string.Empty), Achievements.GotAchievement(achievement), t);
 				t++;
 			}
             if (GameUtils.IsWeb())
@@ -368,8 +368,8 @@ public class MainMenu : MonoBehaviour
 		{
 			urlstr = urlstr.Replace(Application.srcValue, string.Empty);
 		}
-		string godparamstr = "?utm_medium=brandedgames_external&utm_campaign=crashdrive2&utm_source=" + urlstr + "&utm_content=add_to_your_site";
-		GameUtils.OpenURL("http://publishers.spilgames.com/en/catalog#s_pageIndex=1&s_search=crash&section=Search" + godparamstr);
+		string trackingParams = "?utm_medium=brandedgames_external&utm_campaign=crashdrive2&utm_source=" + urlstr + "&utm_content=add_to_your_site";
+		GameUtils.OpenURL("http://publishers.spilgames.com/en/catalog#s_pageIndex=1&s_search=crash&section=Search" + trackingParams);
 	}
 	
 	/// <summary>
@@ -377,18 +377,18 @@ public class MainMenu : MonoBehaviour
 	/// </summary>
 	IEnumerator GoGarage()
 	{
-        int garLvel = 2;
+        int garageLevel = 2;
         if (GameUtils.IsInTankMode())
         {
-            garLvel = 7;
+            garageLevel = 7;
         }
-		while(!Application.CanStreamedLevelBeLoaded(garLvel))
+		while(!Application.CanStreamedLevelBeLoaded(garageLevel))
 		{
 			yield return 0;
 		}
 		
 		GUIUtils.EnableLoadingWheel();
-        Application.LoadLevel(garLvel);
+        Application.LoadLevel(garageLevel);
 	}
 	
 	void OnPress_Shop()
@@ -799,7 +799,7 @@ public class MainMenu : MonoBehaviour
                                 // Scene sync is turned off here because OnJoinedRoom loads the
                                 // room's level itself.
                                 PhotonNetwork.automaticallySyncScene = false;
-                                mainMenuJoin = int.Parse( room.customProperties["level"] + string.Empty );
+                                friendJoinLevel = int.Parse( room.customProperties["level"] + string.Empty );
                                 wasFriendJoin = true;
                                 PhotonNetwork.JoinRoom(room);
                                 yield break;
