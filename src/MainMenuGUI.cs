@@ -309,7 +309,7 @@ public class MainMenuGUI : MonoBehaviour
         AGSPlayerClient.PlayerReceivedEvent -= PlayerAliasReceived;
     }
 
-    void authenticationSucceededEvent(string bla)
+    void authenticationSucceededEvent(string userId)
     {
         // A service sign-in name replaces only the default name, never one the player chose.
         if (PlayerManager.SP.isUsingDefaultName)
@@ -861,10 +861,10 @@ public class MainMenuGUI : MonoBehaviour
 		}
 	}
 
-	public void SetAchievementTitle(int locked, int unlocked)
+	public void SetAchievementTitle(int unlocked, int total)
 	{
 		// The first number is shown before the slash, the second after it.
-		achievementsTitle.text= Language.Get("MAINMENU_ACHIEVEMENTS", "MainMenu")+" "+locked+"/"+unlocked;
+		achievementsTitle.text= Language.Get("MAINMENU_ACHIEVEMENTS", "MainMenu")+" "+unlocked+"/"+total;
 	}
 
 	//leaderboardsType can be: Local, Friends or World
