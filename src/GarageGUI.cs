@@ -236,10 +236,10 @@ public class GarageGUI : MonoBehaviour
 
 	public void UpdateTankGlobalStats()
 	{
-		float accurracy = 0;
+		float accuracy = 0;
 		// Accuracy is a percentage. With no shots it stays 0 instead of dividing by zero.
 		if(PlayerManager.SP.totalShots != 0) 
-			accurracy = ((float)PlayerManager.SP.totalHits * 100) / ((float)PlayerManager.SP.totalShots);
+			accuracy = ((float)PlayerManager.SP.totalHits * 100) / ((float)PlayerManager.SP.totalShots);
 
 		float KDR = 0;
 		if(PlayerManager.SP.totalDeaths != 0)
@@ -260,7 +260,7 @@ public class GarageGUI : MonoBehaviour
 		                            Language.Get("TANKBATTLE_STAT_SHOTS", "TankBattle"), colCode + PlayerManager.SP.totalShots + colEnd,
 		                            Language.Get("TANKBATTLE_STAT_HIT", "TankBattle"), colCode + PlayerManager.SP.totalHits + colEnd,
 
-		                            Language.Get("TANKBATTLE_STAT_ACCURACY", "TankBattle"), colCode + accurracy.ToString("N1") + "%" + colEnd,
+		                            Language.Get("TANKBATTLE_STAT_ACCURACY", "TankBattle"), colCode + accuracy.ToString("N1") + "%" + colEnd,
 		                            Language.Get("TANKBATTLE_STAT_TOPKILLSTREAK", "TankBattle"), colCode + PlayerManager.SP.highestKillStreak + colEnd,
 
 		                            Language.Get("STAT_TOTALMATCHES", "MainMenu"), colCode + PlayerManager.SP.totalTankMatches + colEnd,
