@@ -151,14 +151,14 @@ public class OptionsGUI : MonoBehaviour {
 	/// <summary>
 	/// Switching language reloads the current scene so every label is rebuilt in the new language.
 	/// </summary>
-	public IEnumerator OnLanguageChange(string newL) {
+	public IEnumerator OnLanguageChange(string newLanguage) {
 		// New selection is "" 
-		if (newL == string.Empty) {
+		if (newLanguage == string.Empty) {
 			languageList.selection = LangCodeToFull(Language.CurrentLanguage().ToString());
 			yield break;
 		}
 		
-		string langCode = LangFullToCode(newL);
+		string langCode = LangFullToCode(newLanguage);
 		
 		// Reselecting the current language does nothing and avoids a reload.
 		if (Language.CurrentLanguage().ToString() == langCode) {
@@ -169,7 +169,7 @@ public class OptionsGUI : MonoBehaviour {
 			Language.SwitchLanguage(langCode);
 		}
 		else {
-			Debug.LogError("Error tried switching to lang: " + newL + " but we dont have this!");
+			Debug.LogError("Error tried switching to lang: " + newLanguage + " but we dont have this!");
 		}
 	    
 		// Waits a frame before closing and reloading so the popup finishes its own handling first.
@@ -201,18 +201,18 @@ public class OptionsGUI : MonoBehaviour {
 	/// <summary>
 	/// Any name other than EU, Japan or Asia selects the US region.
 	/// </summary>
-	public void OnServerChange(string newS) {
-		if (newS == string.Empty) {
+	public void OnServerChange(string newServer) {
+		if (newServer == string.Empty) {
 			serverList.selection = PingCloudRegions.closestRegion.ToString();
 			return;
 		}
 	
 		CloudServerRegion oldSetting = PingCloudRegions.closestRegion;
 
-	    if (newS == "EU") {
+	    if (newServer == "EU") {
 			PingCloudRegions.closestRegion = CloudServerRegion.EU;
 		}
-		else if (newS == "Japan" || newS == "Asia") {
+		else if (newServer == "Japan" || newServer == "Asia") {
 			PingCloudRegions.closestRegion = CloudServerRegion.Japan;
 		}
 		else {
@@ -251,9 +251,9 @@ public class OptionsGUI : MonoBehaviour {
 		return "English";
 	}
 	
-	private string LangFullToCode(string code) {
+	private string LangFullToCode(string fullName) {
 		foreach (var kv in GetLangData()) {
-			if (kv.Value == code) {
+			if (kv.Value == fullName) {
 				return kv.Key;
 			}
 		}
