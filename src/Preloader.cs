@@ -72,9 +72,9 @@ public class Preloader : MonoBehaviour
 		if (Application.isWebPlayer)
 		{
 			// Stream progress 0..1 becomes a percentage, e.g. 0.42 shows as 42%.
-			int laodProg =  (int) (Application.GetStreamProgressForLevel(Application.loadedLevel + 1) * 100);
+			int loadProgress =  (int) (Application.GetStreamProgressForLevel(Application.loadedLevel + 1) * 100);
 
-			laodingLabel.text = loadTxt + " " + laodProg + "%";
+			laodingLabel.text = loadTxt + " " + loadProgress + "%";
 		}
 
     }
