@@ -36,10 +36,10 @@ public class CarInfo
         {
             float carLevel = GameUtils.GetCarLevel(this);
 
-            int rep = (int)(cost * 2 * (1f - carLevel));
+            int price = (int)(cost * 2 * (1f - carLevel));
             //round it up so its a visible rounded number
-            rep = (int)Mathf.Ceil(rep / 500f) * 500;
-            return rep;
+            price = (int)Mathf.Ceil(price / 500f) * 500;
+            return price;
         }
     }
 }
