@@ -144,8 +144,8 @@ public class GarageGUI : MonoBehaviour
 		{
 			if(ci.wasJustUnlocked)
 			{
-				if(ci.carNR < (int)PlayerManager.SP.selectedCar) numLeft++;
-				if(ci.carNR > (int)PlayerManager.SP.selectedCar) numRight++;
+				if(ci.carNR < PlayerManager.SP.selectedCar) numLeft++;
+				if(ci.carNR > PlayerManager.SP.selectedCar) numRight++;
 			}
 		}
 
@@ -210,7 +210,7 @@ public class GarageGUI : MonoBehaviour
 		float KDR = 0;
 		// With zero deaths the KDR stays 0 instead of dividing by zero.
 		if(deaths != 0)
-			KDR = (float)kills/(float)deaths;
+			KDR = (float)kills/deaths;
 
 		string KDRtext = Language.Get("TANKBATTLE_KILLS", "TankBattle") + ": " + kills + " " +  Language.Get("TANKBATTLE_DEATHS", "TankBattle") + ": " + deaths + " " + Language.Get("TANKBATTLE_KDR", "TankBattle") + ": " + KDR.ToString("N1");
 
@@ -239,11 +239,11 @@ public class GarageGUI : MonoBehaviour
 		float accuracy = 0;
 		// Accuracy is a percentage. With no shots it stays 0 instead of dividing by zero.
 		if(PlayerManager.SP.totalShots != 0) 
-			accuracy = ((float)PlayerManager.SP.totalHits * 100) / ((float)PlayerManager.SP.totalShots);
+			accuracy = ((float)PlayerManager.SP.totalHits * 100) / PlayerManager.SP.totalShots;
 
 		float KDR = 0;
 		if(PlayerManager.SP.totalDeaths != 0)
-			KDR = (float)PlayerManager.SP.totalKills / (float)PlayerManager.SP.totalDeaths;
+			KDR = (float)PlayerManager.SP.totalKills / PlayerManager.SP.totalDeaths;
 
 		string colCode = "[DDDD22]";
 		string colEnd = "[-]";

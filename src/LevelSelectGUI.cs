@@ -218,7 +218,7 @@ public class LevelSelectGUI : MonoBehaviour
 				current = LevelManager.SP.gapsHitPerLevel[lvl];
 
 				completionRingsFound.text = current + "/" + target;
-				float prog = ((float) current) / ((float) target);
+				float prog = ((float) current) / target;
 				// The colour goes from yellow at 50% to green at 100%. For example, prog 0.75
 				// gives red 127 and green 255. At 50% or below the label colour is left as is.
 				int red = prog <= 0.5f ? 255 : (int) ((1.0f - prog) * 2.0f * 255.0f);
@@ -229,7 +229,7 @@ public class LevelSelectGUI : MonoBehaviour
 				current = LevelManager.SP.eventsWon[lvl];
 				
 				completionEvents.text =  current + "/" + target;
-				prog = ((float) current) / ((float) target);
+				prog = ((float) current) / target;
 				red = prog <= 0.5f ? 255 : (int) ((1.0f - prog) * 2.0f * 255.0f);
 				green = prog <= 0.5f ? (int) (prog * 2.0f * 255.0f) : 255;
 				if(prog > 0.5f) completionEvents.color = new Color(red / 255f, green / 255f, 0);
@@ -238,7 +238,7 @@ public class LevelSelectGUI : MonoBehaviour
 				current = LevelManager.SP.totalScore[lvl];
 				
 				completionScore.text =  current.ToString("N0") + "/" + target.ToString("N0");
-				prog = ((float) current) / ((float) target);
+				prog = ((float) current) / target;
 				red = prog <= 0.5f ? 255 : (int) ((1.0f - prog) * 2.0f * 255.0f);
 				green = prog <= 0.5f ? (int) (prog * 2.0f * 255.0f) : 255;
 				if(prog > 0.5f) completionScore.color = new Color(red / 255f, green / 255f, 0);
