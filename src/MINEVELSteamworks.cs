@@ -229,9 +229,9 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
         {
             steamIDcache = SteamUser.GetSteamID().ToString();
         }
-        catch (System.Exception es)
+        catch (System.Exception ex)
         {
-            Debug.Log("CRIT ERROR GetSteamID ROBIN ERROR Exce " + es);
+            Debug.Log("CRIT ERROR GetSteamID ROBIN ERROR Exce " + ex);
         }
         return steamIDcache;
     }
@@ -376,8 +376,8 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
 
         if (lobby.m_SteamID == 0)
         {
-            SteamAPICall_t cara = SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 10);
-            OnLobbyCreatedCallResult.Set(cara, null);
+            SteamAPICall_t createCall = SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 10);
+            OnLobbyCreatedCallResult.Set(createCall, null);
         }
         else
         {
@@ -454,9 +454,9 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
     /// Waits for Photon. Outside scene 1 it leaves any room, stores the id and loads scene 1, where
     /// OnLevelWasLoaded starts this again.
     /// </summary>
-    IEnumerator FindGUIDFromSteamLobbyID(CSteamID steamL)
+    IEnumerator FindGUIDFromSteamLobbyID(CSteamID lobbyID)
     {
-        Debug.Log("Try to joinn steamID =" + steamL + "  waiting for connection...");
+        Debug.Log("Try to joinn steamID =" + lobbyID + "  waiting for connection...");
         while (!PhotonNetwork.connected)
         {
             yield return new WaitForSeconds(1f);
@@ -472,14 +472,14 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
                 yield return new WaitForSeconds(1f);
             }
             Debug.Log("Quit to mainmenu and connect from there");
-            joinLobbyIDAtStart = steamL.ToString();
+            joinLobbyIDAtStart = lobbyID.ToString();
             Application.LoadLevel(1);
             yield break;
         }
         // Lobby data not known locally reads as empty, which leads to the join-read-leave path
         // below.
-        string roomID = SteamMatchmaking.GetLobbyData(steamL, "room");
-        Debug.Log("SteamMatchmaking.GetLobbyData room=" + roomID + " for id=" + steamL);
+        string roomID = SteamMatchmaking.GetLobbyData(lobbyID, "room");
+        Debug.Log("SteamMatchmaking.GetLobbyData room=" + roomID + " for id=" + lobbyID);
         if (roomID != string.Empty)
         {
             if (Application.loadedLevel <= 1)
@@ -491,16 +491,16 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
         }
         else
         {
-            SteamAPICall_t cArAs = Steamworks.SteamMatchmaking.JoinLobby(steamL);
-            OnLobbyEnterCallResult.Set(cArAs, null);
+            SteamAPICall_t joinCall = Steamworks.SteamMatchmaking.JoinLobby(lobbyID);
+            OnLobbyEnterCallResult.Set(joinCall, null);
             // Uses a fixed 2-second wait rather than the call result. If the join is slower, the
             // room reads empty and the error is logged.
             yield return new WaitForSeconds(2f);
 
-            roomID = SteamMatchmaking.GetLobbyData(steamL, "room");
-            SteamMatchmaking.LeaveLobby(steamL);
+            roomID = SteamMatchmaking.GetLobbyData(lobbyID, "room");
+            SteamMatchmaking.LeaveLobby(lobbyID);
             lobby = new CSteamID(0);
-            Debug.Log("SteamMatchmaking JOINED GetLobbyData room=" + roomID + " for id=" + steamL);
+            Debug.Log("SteamMatchmaking JOINED GetLobbyData room=" + roomID + " for id=" + lobbyID);
             if (roomID != string.Empty)
             {
                 if (Application.loadedLevel <= 1)
@@ -723,12 +723,12 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
     /// </summary>
     private void OnGetAuthSessionTicketResponse(GetAuthSessionTicketResponse_t pCallback)
     {
-        byte[] headerBytes = new byte[m_pcbTicket];
+        byte[] ticketBytes = new byte[m_pcbTicket];
         for (int b = 0; b < m_pcbTicket; b++)
         {
-            headerBytes[b] = m_Ticket[b];
+            ticketBytes[b] = m_Ticket[b];
         }
-        steamHexUTF = ByteArrayToString(headerBytes);
+        steamHexUTF = ByteArrayToString(ticketBytes);
 
     }
 
