@@ -638,8 +638,7 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
     /// </summary>
     public static void SetStringArray(string key, string[] stringArray)
     {
-        object rowsOObject = ((object)stringArray);
-        byte[] data = ExitGames.Client.Photon.Protocol.Serialize(rowsOObject);
+        byte[] data = ExitGames.Client.Photon.Protocol.Serialize(stringArray);
         SP.SaveToCloud(key, data);
     }
 
@@ -652,14 +651,12 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
             return new string[0];
         }
         byte[] data = SP.GetFromCloud(key);
-        object rowsOObject = ExitGames.Client.Photon.Protocol.Deserialize(data);
-        return ((string[])rowsOObject);
+        return (string[])ExitGames.Client.Photon.Protocol.Deserialize(data);
     }
 
     public static void SetIntArray(string key, int[] intArray)
     {
-        object rowsOObject = ((object)intArray);
-        byte[] data = ExitGames.Client.Photon.Protocol.Serialize(rowsOObject);
+        byte[] data = ExitGames.Client.Photon.Protocol.Serialize(intArray);
         SP.SaveToCloud(key, data);
     }
 
@@ -667,14 +664,12 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
     {
         if (!HasKey(key)) return new int[0];
         byte[] data = SP.GetFromCloud(key);
-        object rowsOObject = ExitGames.Client.Photon.Protocol.Deserialize(data);
-        return ((int[])rowsOObject);
+        return (int[])ExitGames.Client.Photon.Protocol.Deserialize(data);
     }
 
     public static void SetFloatArray(string key, float[] floatArray)
     {
-        object rowsOObject = ((object)floatArray);
-        byte[] data = ExitGames.Client.Photon.Protocol.Serialize(rowsOObject);
+        byte[] data = ExitGames.Client.Photon.Protocol.Serialize(floatArray);
         SP.SaveToCloud(key, data);
     }
 
@@ -682,8 +677,7 @@ public class MINEVELSteamworks : Photon.MonoBehaviour
     {
         if (!HasKey(key)) return new float[0];
         byte[] data = SP.GetFromCloud(key);
-        object rowsOObject = ExitGames.Client.Photon.Protocol.Deserialize(data);
-        return ((float[])rowsOObject);
+        return (float[])ExitGames.Client.Photon.Protocol.Deserialize(data);
     }
 
     /// <summary>
