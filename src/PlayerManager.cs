@@ -155,9 +155,9 @@ public class PlayerManager : MonoBehaviour
 		if (PlayerPrefs.GetInt ("firstStartup", 0) == 0) {
 			//yeah? Set a car
 			PlayerPrefs.SetInt ("firstStartup", 1);
-			int spawnn = Random.Range (0, 3);
-			PlayerPrefs.SetInt ("selectedCar", spawnn);
-			selectedCar = spawnn;
+			int startCar = Random.Range (0, 3);
+			PlayerPrefs.SetInt ("selectedCar", startCar);
+			selectedCar = startCar;
 		}
 		
 		ReloadInfo ();
