@@ -75,21 +75,21 @@ public class M2HSPIL : MonoBehaviour {
 
 		// Whole seconds since year 1: a tick is 100 ns, so 10,000,000 ticks make one second. Local
 		// time is used, so a clock change can shorten or lengthen the wait.
-		long nowS = DateTime.Now.Ticks / 10000000;
-		long lastCs = long.Parse(PlayerPrefs.GetString("lastChartBoost","0"));
+		long nowSeconds = DateTime.Now.Ticks / 10000000;
+		long lastAdSeconds = long.Parse(PlayerPrefs.GetString("lastChartBoost","0"));
 
 		// On the first call no ad is shown; the current time is stored, so the minimum wait starts
 		// counting from now.
-		if (lastCs == 0)
+		if (lastAdSeconds == 0)
 		{
 			Debug.Log("No CB because first time");
-			PlayerPrefs.SetString("lastChartBoost",nowS.ToString());
+			PlayerPrefs.SetString("lastChartBoost",nowSeconds.ToString());
 			return false;
 		}
 
 		// The stored time must be older than the given minutes. Example: with 5 minutes, the last
 		// ad must be more than 300 seconds ago.
-		if (lastCs < (nowS - (minMinutesSinceLastAd*60)))
+		if (lastAdSeconds < (nowSeconds - (minMinutesSinceLastAd*60)))
 		{
 			if (GameUtils.IsSteam())
             {
@@ -112,7 +112,7 @@ public class M2HSPIL : MonoBehaviour {
 
 			// The timestamp is only updated when an ad was requested, so skipped calls never
 			// restart the wait.
-			PlayerPrefs.SetString("lastChartBoost",nowS.ToString());
+			PlayerPrefs.SetString("lastChartBoost",nowSeconds.ToString());
 			Debug.Log("MINEVEL: AdsNextInterstitial called");
 
 			return true;
