@@ -26,9 +26,9 @@ public class Branding : MonoBehaviour {
 			SetCustomBranding(SpilGamesAPI._logo);	
 	}
 	
-	private void SetCustomBranding (Texture2D newText){
+	private void SetCustomBranding (Texture2D newTexture){
 		customBrandingTexture.gameObject.SetActive(true);
-		customBrandingTexture.mainTexture = newText;
+		customBrandingTexture.mainTexture = newTexture;
 		defaultBranding.SetActive(false);
 	}
 			
