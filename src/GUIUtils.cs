@@ -68,7 +68,7 @@ public class GUIUtils : MonoBehaviour {
 	}
 	
 	public static float GetGUIWidth() {
-		return (float)Screen.width/(float)Screen.height * GUIHeight;
+		return (float)Screen.width/Screen.height * GUIHeight;
 	}
 	
 	public void ShowPopup(string title, string message, string buttonTitle) {

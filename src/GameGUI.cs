@@ -165,7 +165,7 @@ public class GameGUI : MonoBehaviour
             // Ratio of rings hit to rings in the level, e.g. 6 of 10 gives 0.6. A target of zero
             // makes this a float division by zero, which yields infinity or NaN rather than an
             // exception.
-            float f = (float)found / (float)target;
+            float f = (float)found / target;
             // Colour ramps red to yellow to green: up to half, red stays 255 and green rises; past
             // half, green stays 255 and red falls. At 0.6, red is 255 * 0.4 * 2 = 204.
             int r = f <= 0.5f ? 255 : (int)(255f * (1f - f) * 2f);
@@ -182,7 +182,7 @@ public class GameGUI : MonoBehaviour
             found = LevelManager.SP.eventsWon[levelNr];
             completionEvents.text = found + "/" + target;
 
-            f = (float)found / (float)target;
+            f = (float)found / target;
             r = f <= 0.5f ? 255 : (int)(255f * (1f - f) * 2f);
             g = f <= 0.5f ? (int)((f * 2f) * 255f) : 255;
             if (f > 0.5f)
@@ -196,7 +196,7 @@ public class GameGUI : MonoBehaviour
             found = LevelManager.SP.totalScore[levelNr];
             completionScore.text = found.ToString("N0") + "/" + target.ToString("N0");
 
-            f = (float)found / (float)target;
+            f = (float)found / target;
             r = f <= 0.5f ? 255 : (int)(255f * (1f - f) * 2f);
             g = f <= 0.5f ? (int)((f * 2f) * 255f) : 255;
             if (f > 0.5f)

@@ -594,7 +594,7 @@ public class PlayerManager : MonoBehaviour
 		
 
 		float achievementsProgress = (float)(Achievements.SP.GetUnlockedAchievments ()) /
-										(float)(Achievements.SP.GetTotalAvailableAchievements ());
+										Achievements.SP.GetTotalAvailableAchievements ();
 		
 		int levelsDone = 0;
 		float levelProgress = 0;
