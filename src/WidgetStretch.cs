@@ -14,10 +14,10 @@ public class WidgetStretch : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        Vector3 temp = transform.localScale;
+        Vector3 scale = transform.localScale;
         float aspect = ((float)Screen.width / Screen.height);
         // Width scales with the aspect ratio, e.g. 16:9 gives about 2730.7 times extraMultiplier.
-        temp.x = aspect * 1536 * extraMultiplier;
-        transform.localScale = temp;
+        scale.x = aspect * 1536 * extraMultiplier;
+        transform.localScale = scale;
 	}
 }
