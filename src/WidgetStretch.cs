@@ -17,7 +17,7 @@ public class WidgetStretch : MonoBehaviour {
         Vector3 scale = transform.localScale;
         float aspect = ((float)Screen.width / Screen.height);
         // Width scales with the aspect ratio, e.g. 16:9 gives about 2730.7 times extraMultiplier.
-        scale.x = aspect * 1536 * extraMultiplier;
+        scale.x = aspect * GUIUtils.GUIHeight * extraMultiplier;
         transform.localScale = scale;
 	}
 }
