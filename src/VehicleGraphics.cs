@@ -93,7 +93,7 @@ public class VehicleGraphics : Photon.MonoBehaviour {
 			
 			//Calculate roll and pitch based on velocity
 			//Latest change in vehicle model pitch/roll
-			Vector3 modelTurnSpeed = modelRotation;
+			Vector3 targetModelRotation = modelRotation;
 			
 			float forwardChange = player.chassis.forwardVelocity - prevForwardVel;
 			float sideChange = player.chassis.sideVelocity - prevSideVel;
@@ -119,13 +119,13 @@ public class VehicleGraphics : Photon.MonoBehaviour {
 			// Weight transfer only applies when grounded this step and last step. In the air the
 			// model eases back to level.
 			if(player.chassis.onGround && player.chassis.wasOnGround){
-				modelTurnSpeed = weightRotation;
+				targetModelRotation = weightRotation;
 			}else{
-				modelTurnSpeed = Vector3.zero;
+				targetModelRotation = Vector3.zero;
 			}
 			
 			// Closes 10% of the remaining gap to the target each step.
-			modelRotation -= (modelRotation - modelTurnSpeed) * 0.1f;
+			modelRotation -= (modelRotation - targetModelRotation) * 0.1f;
 			
 			vehicleModel.Rotate(modelRotation,Space.Self);
 			
