@@ -400,10 +400,10 @@ public class Event_TankBattle : BaseEvent
                 aip.deathStreak = 0;
 
                 //Killstreak, 5x your killstreak
-                int killstreak = aip.killStreak * 5;
-                if (killstreak >= 15)
+                int killstreakscore = aip.killStreak * 5;
+                if (killstreakscore >= 15)
                 {
-                    aip.score += killstreak;
+                    aip.score += killstreakscore;
                 }
                 // A kill within 5 seconds of the last adds 25 per chain step: second kill 25,
                 // third 50.
@@ -415,8 +415,8 @@ public class Event_TankBattle : BaseEvent
                 else
                 {
                     aip.multiKill++;
-                    int multikill = aip.multiKill * 25;
-                    aip.score += multikill;
+                    int multikillscore = aip.multiKill * 25;
+                    aip.score += multikillscore;
                 }
                 aip.lastKillTime = Time.time;
                 
