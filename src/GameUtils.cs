@@ -244,7 +244,7 @@ public static class GameUtils
 	}
 
 	/// <summary>
-	/// The vehicle of a player: the local one's, a tank bot's (its stand-in player) or another
+	/// The vehicle of a player: the local one's, a tank bot's (its own PhotonPlayer) or another
 	/// player's (GameManager.GetCarFromPlayer).
 	/// </summary>
 	public static GameObject GetPlayerFromPhotonPlayer(PhotonPlayer player)
