@@ -161,7 +161,7 @@ public class EventManager : Photon.MonoBehaviour
 			{
 				int newEvent = GetRandomEvent();
 				
-				if(newEvent == (int)GameEventType.Race)	//race
+				if(newEvent == (int)GameEventType.Race)
 				{
 					SelectRaceTrack();	
 				}
